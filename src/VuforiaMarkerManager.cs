@@ -1,0 +1,234 @@
+using UnityEngine;
+using Vuforia;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using PreviewLabs;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
+
+/// <summary>
+/// Downloads the marker dataset pair (Main.dat and Main.xml) into persistentDataPath/marker when
+/// the campaign version is newer or the file is absent, then loads and activates it in Vuforia.
+/// </summary>
+public class VuforiaMarkerManager : MonoBehaviour
+{
+	public delegate void DownloadCompleteCallback(byte[] data);
+
+	private static bool isDatLoad;
+
+	private static bool isXmlLoad;
+
+	private DataSet mDataset;
+
+	[SerializeField]
+	private GameObject vuforiaRoot;
+
+	public bool isLoadEnd;
+
+	private static VuforiaMarkerManager.DownloadCompleteCallback di;
+
+	private static VuforiaMarkerManager.DownloadCompleteCallback dj;
+
+	private void OnEnable()
+	{
+		// The download callbacks write into this folder with File.WriteAllBytes, which does not
+		// create missing directories.
+		if (!Directory.Exists(Application.persistentDataPath + "/marker"))
+		{
+			Directory.CreateDirectory(Application.persistentDataPath + "/marker");
+		}
+	}
+
+	public void DownloadMarker()
+	{
+		this.isLoadEnd = false;
+		string str = Singleton<PlayerData>.Instance.getCampainData("marker_data_url") as string;
+		int num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_data_version");
+		// A download happens when the stored version is lower than the campaign's or the file is
+		// missing. A version of 3 against a stored 2 downloads again; 3 against 3 reuses the file
+		// on disk.
+		if (PlayerPrefs.GetInt("markerDataVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.dat"))
+		{
+			// The version is stored before the download finishes, so if it fails the next run
+			// still downloads only when Main.dat is missing.
+			PlayerPrefs.SetInt("markerDataVersion", num);
+			string str1 = str;
+			// The callbacks are cached in static fields and built once, so every instance shares
+			// the same write target.
+			if (VuforiaMarkerManager.di == null)
+			{
+				VuforiaMarkerManager.di = (byte[] data) => {
+					Debug.Log("marker finished");
+					File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.dat"), data);
+					isDatLoad = true;
+				};
+			}
+			base.StartCoroutine(this.DownloadMarkerData(str1, VuforiaMarkerManager.di));
+		}
+		else
+		{
+			UnityEngine.Debug.Log("already dat downloading");
+			VuforiaMarkerManager.isDatLoad = true;
+		}
+		str = Singleton<PlayerData>.Instance.getCampainData("marker_xml_url") as string;
+		num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_xml_version");
+		if (PlayerPrefs.GetInt("markerXmlVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.xml"))
+		{
+			PlayerPrefs.SetInt("markerXmlVersion", num);
+			string str2 = str;
+			if (VuforiaMarkerManager.dj == null)
+			{
+				VuforiaMarkerManager.dj = (byte[] data) => {
+					Debug.Log("xml finished");
+					File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.xml"), data);
+					isXmlLoad = true;
+				};
+			}
+			base.StartCoroutine(this.DownloadMarkerData(str2, VuforiaMarkerManager.dj));
+		}
+		else
+		{
+			UnityEngine.Debug.Log("already xml downloading");
+			VuforiaMarkerManager.isXmlLoad = true;
+		}
+		// LoadMarker waits for both flags. If either download fails, its flag stays false and the
+		// wait never ends.
+		base.StartCoroutine(this.LoadMarker());
+	}
+
+	private IEnumerator DownloadMarkerData(string url, VuforiaMarkerManager.DownloadCompleteCallback callback)
+	{
+		using (WWW www = new WWW(url))
+		{
+			yield return www;
+			int code = 0;
+			if (www.responseHeaders.ContainsKey("STATUS"))
+			{
+				string status = www.responseHeaders["STATUS"];
+				char[] chrArray = new char[] { ' ' };
+				string[] arr = status.Split(chrArray);
+				int.TryParse(arr[1], out code);
+			}
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				UnityEngine.Debug.Log(string.Concat("WWW error : ", www.error));
+			}
+			else
+			{
+				callback(www.bytes);
+			}
+		}
+		yield return null;
+	}
+
+	private IEnumerator LoadMarker()
+	{
+		// The flags are static and set by the download callbacks or by the cached-file branch.
+		// Both must be true before the XML is loaded, because Vuforia reads Main.dat beside it.
+		while (!VuforiaMarkerManager.isDatLoad || !VuforiaMarkerManager.isXmlLoad)
+		{
+			yield return null;
+		}
+		string externalPath = Application.persistentDataPath + "/marker/Main.xml";
+		// The dataset object is created once per instance and reused by later calls.
+		if (this.mDataset == null)
+		{
+			ObjectTracker objectTracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
+			this.mDataset = objectTracker.CreateDataSet();
+		}
+		yield return null;
+		if (!this.mDataset.Load(externalPath, VuforiaUnity.StorageType.STORAGE_ABSOLUTE))
+		{
+			Debug.LogError("Failed to load dataset!");
+		}
+		else
+		{
+			// Activation matches by substring of the dataset path, so "Main.xml" selects the file
+			// loaded just above.
+			this.ActivateDataSet("Main.xml");
+		}
+		this.isLoadEnd = true;
+		yield return null;
+	}
+
+	private void AttachContentToTrackables(DataSet dataSet)
+	{
+		IEnumerable<TrackableBehaviour> trackableBehaviours = TrackerManager.Instance.GetStateManager().GetTrackableBehaviours();
+		foreach (TrackableBehaviour trackableBehaviour in trackableBehaviours)
+		{
+			// Trackables from other datasets are left untouched.
+			if (!dataSet.Contains(trackableBehaviour.Trackable))
+			{
+				continue;
+			}
+			Debug.Log(string.Concat(trackableBehaviour.TrackableName, " is loading"));
+			GameObject gameObject = trackableBehaviour.gameObject;
+			string str = trackableBehaviour.TrackableName;
+			// The GameObject is renamed to the trackable name, which also selects the handler
+			// below.
+			gameObject.name = str;
+			this.SetComponentTrackableEventHandler(str, ref gameObject);
+			gameObject.transform.SetParent(this.vuforiaRoot.transform);
+			trackableBehaviour.gameObject.active = true;
+		}
+	}
+
+	private void SetComponentTrackableEventHandler(string name, ref GameObject go)
+	{
+		// Checks run in order, so a name containing both "search" and "photo" gets only the search
+		// handler. A name matching none gets no handler. When photoType is neither 0 nor 1, a
+		// photo target gets none either.
+		if (name.IndexOf("search") != -1)
+		{
+			go.AddComponent<SearchTrackableEventHandler>();
+		}
+		else if (name.IndexOf("copi") != -1)
+		{
+			go.AddComponent<CopiTrackableEventHandler>();
+		}
+		else if (name.IndexOf("photo") != -1)
+		{
+			if (Singleton<PlayerData>.Instance.photoType == 0)
+			{
+				go.AddComponent<PhotoTrackableEventHandler>();
+			}
+			else if (Singleton<PlayerData>.Instance.photoType == 1)
+			{
+				go.AddComponent<MovieTrackableEventHandler>();
+			}
+		}
+		else if (name.IndexOf("trial") != -1)
+		{
+			go.AddComponent<TrialTrackableEventHandler>();
+		}
+	}
+
+	private void ActivateDataSet(string datasetPath)
+	{
+		ObjectTracker objectTracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
+		IEnumerable<DataSet> dataSets = objectTracker.GetDataSets();
+		IEnumerable<DataSet> activeDataSets = objectTracker.GetActiveDataSets();
+		// Active datasets are copied to a list first, because deactivating while enumerating the
+		// live collection would change it.
+		List<DataSet> dataSets1 = new List<DataSet>();
+		dataSets1.AddRange(activeDataSets);
+		foreach (DataSet dataSet in dataSets1)
+		{
+			UnityEngine.Debug.Log(string.Concat("DeactivatedDataSetName: ", dataSet.Path));
+			objectTracker.DeactivateDataSet(dataSet);
+		}
+		// The tracker is stopped while datasets are switched and restarted after activation.
+		objectTracker.Stop();
+		foreach (DataSet dataSet1 in dataSets)
+		{
+			if (!dataSet1.Path.Contains(datasetPath))
+			{
+				continue;
+			}
+			UnityEngine.Debug.Log(string.Concat("ActivatedDataSetName: ", dataSet1.ToString()));
+			objectTracker.ActivateDataSet(dataSet1);
+			this.AttachContentToTrackables(dataSet1);
+		}
+		objectTracker.Start();
+	}
+}
