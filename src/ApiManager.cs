@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MiniJSON;
 using Utils.Web;
-using Utils.Io;
-using SimpleJSON;
 
 public class ApiManager : Singleton<ApiManager>
 {

@@ -98,7 +98,7 @@ public class AreaShopList : ScrollController {
 		AndroidJavaClass cUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject oCurrentActivity = cUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-		AndroidJavaClass cActivity = new AndroidJavaClass("con.nordedex.kidscamera.webviewdialog.WebViewDialog");
+		AndroidJavaClass cActivity = new AndroidJavaClass("com.nordedex.kidscamera.webviewdialog.WebViewDialog");
 		cActivity.SetStatic("url", param["shop_url"] as string);
 		cActivity.CallStatic("Call", oCurrentActivity);
 		

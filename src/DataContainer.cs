@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
 
 /// <summary>
 /// Holds data that finishes loading later and gives it to callers once the status leaves LOADING.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// View holding the data migration note web view; the web view shows only while the view's animator

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Shared alert: plain OK, retry for a failed parent check, or an OK/cancel gated by an arithmetic
@@ -110,6 +109,8 @@ public class ErrorAlertView : MonoBehaviour
 
     public void setAlertImage(Callback okCallback, Dictionary<string, object> dataParam, ERROR_ALERT_CODE code)
     {
+        callback = okCallback;
+        this.param = dataParam;
         string resource = string.Empty;
         
         // Codes with no case leave resource empty.

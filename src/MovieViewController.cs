@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Gardenor;
 using Vuforia;
 using MiniJSON;
 

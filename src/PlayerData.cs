@@ -664,6 +664,7 @@ public class PlayerData : Singleton<PlayerData> {
 		//.........................................................................
 		public void updateShopList()
 		{
+				updateShopList(null);
 		}
 		//.........................................................................
 		public static int getInt(Dictionary<string, object> json, string name)
@@ -686,10 +687,22 @@ public class PlayerData : Singleton<PlayerData> {
 	//.........................................................................
 	public void updateShopList(notify callback)
 	{
-			if (callback != null)
+			Singleton<ApiManager>.Instance.shopList((code, result) =>
 			{
-					callback(RESULT_CODE.SUCCESS);
-			}
+					var json = (code == 200) ? MiniJSON.Json.Deserialize(result) as Dictionary<string, object> : null;
+					if (json != null && getInt(json, "status") == 200)
+					{
+							shopList = json["shop_list"] as Dictionary<string, object>;
+							if (callback != null)
+							{
+									callback(RESULT_CODE.SUCCESS);
+							}
+					}
+					else if (callback != null)
+					{
+							callback(RESULT_CODE.ERROR_NETWORK);
+					}
+			});
 	}
 	
 

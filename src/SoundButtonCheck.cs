@@ -1,6 +1,5 @@
 using UnityEngine;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
-using Gardenor;
 
 /// <summary>
 /// Sound toggle that keeps its state in "sound_volume", where 1.0 means on and 0.0 means off.

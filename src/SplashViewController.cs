@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Gardenor;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 using UnityEngine.UI;
 using MiniJSON;

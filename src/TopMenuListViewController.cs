@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
-using Gardenor;
 using Vuforia;
 using MiniJSON;
 

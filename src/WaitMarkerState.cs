@@ -1,7 +1,5 @@
-using BestHTTP;
 using MiniJSON;
 using UnityEngine;
-using Utils.Security;
 
 internal class WaitMarkerState : BaseState
 {

@@ -1,0 +1,198 @@
+// Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJavaProxy) and
+// the Android device behind it. The device serves in C# only the Java classes the app names: the
+// player activity, its context and package info, external storage, the media scanner and the
+// app's own plug-ins (screen camera rotation, activity indicator, web view dialog). Any other
+// class throws as JNI would. AndroidDevice records what the device was asked to do.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class AndroidJavaException : Exception
+	{
+		public AndroidJavaException(string message) : base(message) { }
+	}
+
+	public class AndroidJavaObject : IDisposable
+	{
+		internal readonly string className;
+		internal readonly Dictionary<string, object> fields = new Dictionary<string, object>();
+
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			this.className = AndroidDevice.Check(className);
+			AndroidDevice.Construct(this, args);
+		}
+		internal AndroidJavaObject(string className, bool device) { this.className = className; }
+
+		public void Call(string methodName, params object[] args) { AndroidDevice.Invoke(this, methodName, args); }
+		public T Call<T>(string methodName, params object[] args) { return (T)AndroidDevice.Invoke(this, methodName, args); }
+		public void CallStatic(string methodName, params object[] args) { AndroidDevice.Invoke(className, methodName, args); }
+		public T CallStatic<T>(string methodName, params object[] args) { return (T)AndroidDevice.Invoke(className, methodName, args); }
+		public T Get<T>(string fieldName)
+		{
+			object v;
+			if (!fields.TryGetValue(fieldName, out v)) throw new AndroidJavaException("java.lang.NoSuchFieldError: " + fieldName);
+			return (T)v;
+		}
+		public void Set<T>(string fieldName, T val) { fields[fieldName] = val; }
+		public T GetStatic<T>(string fieldName) { return (T)AndroidDevice.GetStatic(className, fieldName); }
+		public void SetStatic<T>(string fieldName, T val) { AndroidDevice.statics[className + "." + fieldName] = val; }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(AndroidDevice.Check(className), true) { }
+	}
+
+	public class AndroidJavaProxy
+	{
+		public readonly string javaInterface;
+		public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
+
+		public virtual AndroidJavaObject Invoke(string methodName, object[] args)
+		{
+			for (Type t = GetType(); t != null; t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == methodName && m.GetParameters().Length == args.Length)
+						return m.Invoke(this, args) as AndroidJavaObject;
+			throw new AndroidJavaException("java.lang.NoSuchMethodError: " + javaInterface + "." + methodName);
+		}
+	}
+
+	public static class AndroidDevice
+	{
+		public static List<string> DialogURLs = new List<string>();
+		public static bool IndicatorVisible;
+		public static List<string> ScannedFiles = new List<string>();
+		internal static readonly Dictionary<string, object> statics = new Dictionary<string, object>();
+
+		const string Player = "com.unity3d.player.UnityPlayer", Activity = "android.app.Activity",
+			Context = "android.content.Context", PackageManager = "android.content.pm.PackageManager",
+			PackageInfo = "android.content.pm.PackageInfo", Env = "android.os.Environment", JFile = "java.io.File",
+			Scanner = "android.media.MediaScannerConnection", Uri = "android.net.Uri",
+			Camera = "com.nordedex.kidscamera.screencameraplugin.ScreenCamera",
+			Indicator = "com.nordedex.kidscamera.indcator.Indcator",
+			Dialog = "com.nordedex.kidscamera.webviewdialog.WebViewDialog";
+		static readonly HashSet<string> known = new HashSet<string> { Player, Activity, Context, PackageManager, PackageInfo, Env, JFile, Scanner, Uri, Camera, Indicator, Dialog };
+
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void Hook() { UnityEngine.Player.OnReset += Reset; }
+
+		// Device restart (run by Player.Reset): recorded calls, plug-in state and trackers cleared,
+		// PlayerPrefs re-read from its file.
+		public static void Reset()
+		{
+			DialogURLs.Clear();
+			ScannedFiles.Clear();
+			IndicatorVisible = false;
+			statics.Clear();
+			ImagePicker.OpenCount = 0;
+			UniClipboard.value = null;
+			Vuforia.TrackerManager.Reset();
+			PreviewLabs.PlayerPrefs.Reload();
+		}
+
+		internal static string Check(string className)
+		{
+			if (!known.Contains(className)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
+			return className;
+		}
+
+		static AndroidJavaObject New(string cls, params (string, object)[] fields)
+		{
+			var o = new AndroidJavaObject(cls, true);
+			foreach (var f in fields) o.fields[f.Item1] = f.Item2;
+			return o;
+		}
+
+		internal static void Construct(AndroidJavaObject o, object[] args)
+		{
+			if (o.className != Indicator) throw new AndroidJavaException("java.lang.NoSuchMethodError: <init> of " + o.className);
+		}
+
+		internal static object GetStatic(string cls, string field)
+		{
+			object v;
+			if (statics.TryGetValue(cls + "." + field, out v)) return v;
+			if (cls == Player && field == "currentActivity") return New(Activity);
+			if (cls == PackageManager && field == "GET_ACTIVITIES") return 1;
+			throw new AndroidJavaException("java.lang.NoSuchFieldError: " + cls + "." + field);
+		}
+
+		internal static object Invoke(AndroidJavaObject o, string method, object[] args)
+		{
+			string cls = o.className;
+			if (cls == Activity || cls == Context)
+			{
+				if (method == "getApplicationContext") return New(Context);
+				if (method == "getPackageManager") return New(PackageManager);
+				if (method == "getPackageName") return "com.nordedex.kidscamera";
+			}
+			if (cls == PackageManager && method == "getPackageInfo")
+				return New(PackageInfo, ("packageName", args[0]), ("versionName", Environment.GetEnvironmentVariable("ANDROID_VERSION_NAME") ?? "1.0"));
+			if (cls == JFile && (method == "getPath" || method == "getAbsolutePath")) return o.fields["path"];
+			if (cls == Uri && method == "toString") return o.fields["uri"];
+			if (cls == Indicator && method == "setEnableIndicator")
+			{
+				IndicatorVisible = (bool)args[0];
+				Debug.Log("Indicator " + (IndicatorVisible ? "shown" : "hidden"));
+				return null;
+			}
+			return Invoke(cls, method, args);
+		}
+
+		internal static object Invoke(string cls, string method, object[] args)
+		{
+			if (cls == Env && method == "getExternalStorageDirectory") return New(JFile, ("path", PluginPaths.Dir("sdcard")));
+			if (cls == Scanner && method == "scanFile")
+			{
+				var proxy = (AndroidJavaProxy)args[3];
+				foreach (string p in (string[])args[1])
+				{
+					ScannedFiles.Add(p);
+					Debug.Log("MediaScanner scanned " + p);
+					var uri = File.Exists(p) ? New(Uri, ("uri", "content://media/external/images/media/" + ScannedFiles.Count)) : null;
+					if (proxy != null) proxy.Invoke("onScanCompleted", new object[] { p, uri });
+				}
+				return null;
+			}
+			if (cls == Camera && method == "orientationAndroidPict")
+			{
+				RotatePng(Path.Combine((string)args[0], (string)args[1]), Convert.ToInt32(args[2]));
+				return null;
+			}
+			if (cls == Dialog && method == "Call")
+			{
+				object url;
+				statics.TryGetValue(Dialog + ".url", out url);
+				DialogURLs.Add(url as string);
+				Debug.Log("WebViewDialog opens " + url);
+				return null;
+			}
+			throw new AndroidJavaException("java.lang.NoSuchMethodError: " + cls + "." + method);
+		}
+
+		// A quarter turn swaps the PNG's width and height (IHDR, with its CRC rewritten).
+		static void RotatePng(string path, int degrees)
+		{
+			if (degrees % 180 == 0 || !File.Exists(path)) return;
+			byte[] b = File.ReadAllBytes(path);
+			if (b.Length < 33) return;
+			for (int i = 0; i < 4; i++) { byte t = b[16 + i]; b[16 + i] = b[20 + i]; b[20 + i] = t; }
+			uint crc = 0xFFFFFFFF;
+			for (int i = 12; i < 29; i++)
+			{
+				crc ^= b[i];
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			crc ^= 0xFFFFFFFF;
+			for (int i = 0; i < 4; i++) b[29 + i] = (byte)(crc >> (24 - 8 * i));
+			File.WriteAllBytes(path, b);
+			Debug.Log("ScreenCamera rotated " + path + " by " + degrees);
+		}
+	}
+}
