@@ -5,10 +5,9 @@ using UnityEngine.UI;
 using Utils.Web;
 using Xunit;
 
-[Collection("engine")]
-public class RulesTests
+public class RulesTests : AppTest
 {
-	public RulesTests() { Player.Reset(); }
+	public RulesTests() { NewProcess(); }
 
 	[Fact]
 	public void CheckLatestVersionComparesMajorAndMinorOnly()

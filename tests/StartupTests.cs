@@ -1,0 +1,10 @@
+using Xunit;
+
+public class StartupTests : AppTest
+{
+	[Fact]
+	public void FirstRunReachesTheMenu()
+	{
+		FirstRunToMenu();
+	}
+}
