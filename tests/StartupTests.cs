@@ -145,6 +145,8 @@ public class StartupTests : AppTest
 		Run(Choose + "tw", "wait 2", "key Escape");
 		Assert.True(Active(V + "CountrySelectView"));
 		Assert.Equal("tw", Prefs.GetString("domain"));
+		Assert.Contains("/tw/", Singleton<ApiManager>.Instance.getUrl(ApiManager.API_URL.COUNTRY_DATA));
+		Assert.Equal(164f, View("TopMenuListView/MenuNavBar/MenuOpenButton").GetComponent<RectTransform>().sizeDelta.x);
 		Run("click " + V + "CountrySelectView/DropDownButton", "key Escape");
 		Assert.False(Application.QuitCalled);
 		Assert.True(Active(V + "CountrySelectView"));
