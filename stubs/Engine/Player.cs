@@ -19,7 +19,7 @@ namespace UnityEngine
 	}
 
 	// Extra: plays frames. Frame order as Unity's: Start, Update, coroutines, animators, LateUpdate,
-	// visibility messages, end-of-frame coroutines, screenshots, destruction.
+	// visibility messages, end-of-frame coroutines, screenshots, device callbacks, destruction.
 	public static class Player
 	{
 		public const float Step = 1f / 30f;
@@ -27,6 +27,7 @@ namespace UnityEngine
 		internal static List<Object> destroyQueue = new List<Object>();
 		internal static List<(Object o, float at)> delayed = new List<(Object, float)>();
 		internal static List<string> screenshots = new List<string>();
+		internal static List<Action> deviceCallbacks = new List<Action>(); // answers of the device's own threads
 		internal class Invocation { public MonoBehaviour mb; public string method; public float at, rate; }
 		internal static List<Invocation> invokes = new List<Invocation>();
 		internal static event Action OnReset;
@@ -64,6 +65,9 @@ namespace UnityEngine
 			Coroutine.RunAll(true);
 			foreach (var s in screenshots.ToArray()) Texture2D.WriteBlankPng(s, Screen.width, Screen.height);
 			screenshots.Clear();
+			var calls = deviceCallbacks.ToArray();
+			deviceCallbacks.Clear();
+			foreach (var c in calls) c();
 			foreach (var d in delayed.ToArray()) if (Time.time >= d.at - 1e-4f) { delayed.Remove(d); destroyQueue.Add(d.o); }
 			var q = destroyQueue.ToArray();
 			destroyQueue.Clear();
@@ -87,7 +91,7 @@ namespace UnityEngine
 			for (int k = 0; k < 4; k++) // OnDisable/OnDestroy may make new objects (e.g. singletons)
 				foreach (var g in GameObject.all.ToArray())
 					if (!g.destroyed && !g.transform.root.gameObject.isAsset) { try { g.DestroyNow(); } catch (Exception e) { Debug.LogException(e); } }
-			destroyQueue.Clear(); delayed.Clear(); screenshots.Clear(); invokes.Clear();
+			destroyQueue.Clear(); delayed.Clear(); screenshots.Clear(); deviceCallbacks.Clear(); invokes.Clear();
 			Coroutine.running.Clear();
 			Time.frameCount = 0; Time.time = 0; Time.timeScale = 1;
 			Input.Clear();

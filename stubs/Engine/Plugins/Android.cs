@@ -156,7 +156,8 @@ namespace UnityEngine
 					ScannedFiles.Add(p);
 					Debug.Log("MediaScanner scanned " + p);
 					var uri = File.Exists(p) ? New(Uri, ("uri", "content://media/external/images/media/" + ScannedFiles.Count)) : null;
-					if (proxy != null) proxy.Invoke("onScanCompleted", new object[] { p, uri });
+					// Android reports the scan later, from the scanner's thread: here at the end of the frame.
+					if (proxy != null) UnityEngine.Player.deviceCallbacks.Add(() => proxy.Invoke("onScanCompleted", new object[] { p, uri }));
 				}
 				return null;
 			}
