@@ -344,6 +344,7 @@ public class Controller : Singleton<Controller>
 			photo.particleCamera = particleCamera;
 			photo.monoCamera = monoCamera;
 			photo.photoView = cameraView;
+			photo.photoDragSpeed = new Vector2(0.01f, 0.01f);
 			photo.Initialize();
 			foreach (TrackableBehaviour tb in trackables)
 			{
