@@ -286,4 +286,22 @@ public class ModeTests : AppTest
 			Assert.Equal(Enumerable.Range(10, 40), taps.Select(r => r.sortingOrder));
 		});
 	}
+
+	[Fact]
+	public void HalloweenCharacterRestartsItsTouchOnEveryTap()
+	{
+		WithData(a => File.AppendAllText(Path.Combine(a, "bundle", "nurie.bundle"), "object nurie COPI_ROOT/COPI_offset/COPI_ch_anim/Halloween_COPI/fade MeshRenderer:1\n"), () =>
+		{
+			FirstRunToMenu();
+			const string A = Root + "copi_01/nurie(Clone)/COPI_ROOT/COPI_offset/COPI_ch_anim";
+			Run("marker copi_01 found", OK, "wait 5");
+			Assert.True(Active("UICamera/fade"));
+			Run("tap 540 960");
+			Assert.True(InState(A, "05_COPI_ch_touch"));
+			Input.FeedTap(new Vector2(540, 960));
+			Player.Run(0.1f);
+			AnimatorStateInfo touch = Get<Animator>(A).GetCurrentAnimatorStateInfo(0);
+			Assert.True(touch.IsName("05_COPI_ch_touch") && touch.normalizedTime < 0.3f);
+		});
+	}
 }
