@@ -19,6 +19,7 @@ public class SoundButtonCheck : MonoBehaviour {
 			PlayerPrefs.Flush();
 		}
 		isSound = (PlayerPrefs.HasKey("sound_volume") && PlayerPrefs.GetFloat("sound_volume") == 1.0f);
+		AudioListener.volume = isSound ? 1.0f : 0.0f;
 		setSoundButton();
 		LangPatch.SoundSW(isSound);
 	}

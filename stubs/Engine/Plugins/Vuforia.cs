@@ -51,6 +51,8 @@ namespace Vuforia
 
 		public void OnTrackerUpdate(Status newStatus)
 		{
+			// A stopped tracker (camera stopped) finds nothing.
+			if (newStatus >= Status.DETECTED && !TrackerManager.Instance.GetTracker<ObjectTracker>().IsActive) return;
 			Status prev = CurrentStatus;
 			CurrentStatus = newStatus;
 			if (prev == newStatus) return;
