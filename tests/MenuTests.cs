@@ -95,9 +95,9 @@ public class MenuTests : AppTest
 
 	/// <summary>
 	/// Opens the gate twice (the second tap changes nothing), answers wrong and empty (retry alert,
-	/// nothing opened), cancels, opens it again and answers right.
+	/// nothing opened), cancels (button or back key), opens it again and answers right.
 	/// </summary>
-	static void Gate(Action open, Func<int> opened)
+	static void Gate(Action open, Func<int> opened, string cancel = "click " + P + "OK_CAMCEL/CancelButton")
 	{
 		int before = opened();
 		open();
@@ -109,7 +109,7 @@ public class MenuTests : AppTest
 		Assert.False(Active(P + "FormulaText") || Active(P + "OK_CAMCEL/OKButton"));
 		Run("click " + P + "OK_CAMCEL/RetryButton", "click " + P + "OK_CAMCEL/OKButton");
 		Assert.True(Active(P + "retryText"));
-		Run("click " + P + "OK_CAMCEL/RetryButton", "click " + P + "OK_CAMCEL/CancelButton");
+		Run("click " + P + "OK_CAMCEL/RetryButton", cancel);
 		Assert.False(Active(V + "ParentAlertView"));
 		Assert.Equal(before, opened());
 		open();
@@ -133,7 +133,7 @@ public class MenuTests : AppTest
 
 		string c = V + "GetCharaListView/";
 		Run("click " + M + "GetCharaListButton", "wait 1");
-		Gate(Tap(c + "CharListGrid/Scroll/Bunner"), urls);
+		Gate(Tap(c + "CharListGrid/Scroll/Bunner"), urls, "key Escape");
 		Assert.Equal("https://kids.shop.example/cn/assets/html/campaign.html", LastUrl);
 		Run("click " + c + "ReturnNavBar/ReturnButton", "wait 1");
 
@@ -144,7 +144,7 @@ public class MenuTests : AppTest
 
 		string d = V + "DataTransView/";
 		Run("click " + M + "DataTransButton", "wait 1", "click " + d + "DaTaTransCodeLssueButton");
-		Gate(Tap(d + "TransCodeLssuePopup/TransCodePopupBase/MailButton"), urls);
+		Gate(Tap(d + "TransCodeLssuePopup/TransCodePopupBase/MailButton"), urls, "key Escape");
 		string code = Commands.Find(d + "TransCodeLssuePopup/TransCodePopupBase/LssueField").GetComponent<InputField>().text;
 		Assert.Matches("^mailto:\\?subject=%[0-9a-f%]+&body=" + code + "$", LastUrl);
 	}
