@@ -397,11 +397,11 @@ public class ApiManager : Singleton<ApiManager>
             }
             else if (PlayerData.getInt(json, "status") == 500 && PlayerData.getInt(json, "error_code") == 99)
             {
-                // Status 500 with error_code 99 works the same way: NEW_CAMPAIGN is shown only
-                // when the campaign check reports true.
+                // Status 500 with error_code 99 checks the campaign: NEW_CAMPAIGN is shown only
+                // when the check reports no match (checkCampaignId gives true for the same id).
                 Singleton<PlayerData>.Instance.checkCampaignId((bool result) =>
                 {
-                    if (result == true)
+                    if (result == false)
                     {
                         Singleton<Controller>.Instance.showSuccessAlert(RetryRequest, null, ErrorAlertView.ERROR_ALERT_CODE.NEW_CAMPAIGN);
                     }
