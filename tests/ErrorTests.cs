@@ -105,4 +105,29 @@ public class ErrorTests : AppTest
 		}
 		finally { Environment.SetEnvironmentVariable("ANDROID_VERSION_NAME", saved); }
 	}
+
+	[Fact]
+	public void InBodyErrorsShowNoAlertWhenUserAndCampaignAreUnchanged()
+	{
+		string data = CopyData();
+		File.WriteAllText(Path.Combine(data, "assets/json/e5.json"), "{\"status\":400,\"error_code\":5}");
+		File.WriteAllText(Path.Combine(data, "assets/json/e99.json"), "{\"status\":500,\"error_code\":99}");
+		Assert.NotNull(Server);
+		using (var server = new StubServer(data))
+		{
+			server.Start();
+			Redirect(server.BaseUrl);
+			try
+			{
+				FirstRunToMenu();
+				var codes = new List<int>();
+				ApiManager.Instance.request((code, text) => codes.Add(code), "https://kids.shop.example/cn/assets/json/e5.json");
+				ApiManager.Instance.request((code, text) => codes.Add(code), "https://kids.shop.example/cn/assets/json/e99.json");
+				Run("wait 1");
+				Assert.Equal(new[] { 200, 200 }, codes);
+				Assert.False(Active(V + "SuccessAlertView") || Active(V + "ErrorAlertView"));
+			}
+			finally { Redirect(Server.BaseUrl); }
+		}
+	}
 }

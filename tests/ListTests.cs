@@ -117,4 +117,25 @@ public class ListTests : AppTest
 	{
 		return string.Join("|", Commands.Find(path).GetComponentsInChildren<Text>().Select(t => t.text));
 	}
+
+	class Runner : MonoBehaviour { }
+
+	[Fact]
+	public void IndicatorHidesOnlyAfterEveryShowIsStopped()
+	{
+		NewProcess();
+		var host = new GameObject("h").AddComponent<Runner>();
+		foreach (bool visible in new[] { true, false, true })
+		{
+			if (visible)
+			{
+				host.StartCoroutine(IndicatorManager.ShowIndicator());
+				host.StartCoroutine(IndicatorManager.ShowIndicator());
+			}
+			host.StartCoroutine(IndicatorManager.StopIndicator());
+			if (!visible) host.StartCoroutine(IndicatorManager.StopIndicator());
+			Player.Frame();
+			Assert.Equal(visible, AndroidDevice.IndicatorVisible);
+		}
+	}
 }
