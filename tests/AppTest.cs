@@ -20,6 +20,8 @@ public abstract class AppTest
 	static readonly Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
 	protected static readonly StubServer Server = StartServer();
 
+	static AppTest() { }
+
 	static StubServer StartServer()
 	{
 		var server = new StubServer();
