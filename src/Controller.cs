@@ -298,7 +298,6 @@ public class Controller : Singleton<Controller>
 	/// </summary>
 	private void SetContent(AssetBundleType.AssetType type, GameObject content)
 	{
-		IEnumerable<TrackableBehaviour> trackables = TrackerManager.Instance.GetStateManager().GetTrackableBehaviours();
 		if (type == AssetBundleType.AssetType.nurie)
 		{
 			copi = content.AddComponent<CopiController>();
@@ -306,11 +305,7 @@ public class Controller : Singleton<Controller>
 			copi.monoCamera = monoCamera;
 			copi.copiView = paintPictView;
 			copi.Initialize();
-			foreach (TrackableBehaviour tb in trackables)
-			{
-				CopiTrackableEventHandler handler = tb.GetComponent<CopiTrackableEventHandler>();
-				if (handler) handler.controller = copi;
-			}
+			HandOn<CopiTrackableEventHandler>(handler => handler.controller = copi);
 		}
 		else if (type == AssetBundleType.AssetType.search)
 		{
@@ -319,11 +314,7 @@ public class Controller : Singleton<Controller>
 			search.monoCamera = monoCamera;
 			search.searchView = searchModeView;
 			search.Initialize();
-			foreach (TrackableBehaviour tb in trackables)
-			{
-				SearchTrackableEventHandler handler = tb.GetComponent<SearchTrackableEventHandler>();
-				if (handler) handler.controller = search;
-			}
+			HandOn<SearchTrackableEventHandler>(handler => handler.controller = search);
 		}
 		else if (type == AssetBundleType.AssetType.photo && Singleton<PlayerData>.Instance.photoType == (int)PlayerData.PHOTO_TYPE.MOVIE)
 		{
@@ -332,11 +323,7 @@ public class Controller : Singleton<Controller>
 			movie.monoCamera = monoCamera;
 			movie.movieView = movieView;
 			movie.Initialize();
-			foreach (TrackableBehaviour tb in trackables)
-			{
-				MovieTrackableEventHandler handler = tb.GetComponent<MovieTrackableEventHandler>();
-				if (handler) handler.controller = movie;
-			}
+			HandOn<MovieTrackableEventHandler>(handler => handler.controller = movie);
 		}
 		else if (type == AssetBundleType.AssetType.photo)
 		{
@@ -346,11 +333,7 @@ public class Controller : Singleton<Controller>
 			photo.photoView = cameraView;
 			photo.photoDragSpeed = new Vector2(0.01f, 0.01f);
 			photo.Initialize();
-			foreach (TrackableBehaviour tb in trackables)
-			{
-				PhotoTrackableEventHandler handler = tb.GetComponent<PhotoTrackableEventHandler>();
-				if (handler) handler.controller = photo;
-			}
+			HandOn<PhotoTrackableEventHandler>(handler => handler.controller = photo);
 		}
 		else
 		{
@@ -358,11 +341,19 @@ public class Controller : Singleton<Controller>
 			trial.particleCamera = particleCamera;
 			trial.monoCamera = monoCamera;
 			trial.Initialize();
-			foreach (TrackableBehaviour tb in trackables)
-			{
-				TrialTrackableEventHandler handler = tb.GetComponent<TrialTrackableEventHandler>();
-				if (handler) handler.controller = trial;
-			}
+			HandOn<TrialTrackableEventHandler>(handler => handler.controller = trial);
+		}
+	}
+
+	/// <summary>
+	/// Gives the content to each marker handler of type H.
+	/// </summary>
+	private void HandOn<H>(System.Action<H> give) where H : BaseTrackableEventHandler
+	{
+		foreach (TrackableBehaviour tb in TrackerManager.Instance.GetStateManager().GetTrackableBehaviours())
+		{
+			H handler = tb.GetComponent<H>();
+			if (handler) give(handler);
 		}
 	}
 
