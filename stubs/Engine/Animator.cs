@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal List<Transition> transitions = new List<Transition>();
 		internal List<Event> events = new List<Event>();
 
-		public RuntimeAnimatorController() { }
 		public RuntimeAnimatorController(string name, string defaultState) { this.name = name; this.defaultState = defaultState; State(defaultState); }
 		void State(string s) { if (s != null && !states.ContainsKey(s)) states[s] = 1f; }
 		public RuntimeAnimatorController AddState(string state, float length = 1f) { states[state] = length; return this; }
@@ -43,11 +42,7 @@ namespace UnityEngine
 		internal float time, len;
 		public bool IsName(string name) { return state != null && (name == state || name == "Base Layer." + state); }
 		public float normalizedTime { get { return len > 0 ? time / len : 0; } }
-		public float length { get { return len; } }
-		public bool loop { get { return true; } }
 		public int nameHash { get { return state == null ? 0 : Animator.StringToHash(state); } }
-		public int shortNameHash { get { return nameHash; } }
-		public int fullPathHash { get { return state == null ? 0 : Animator.StringToHash("Base Layer." + state); } }
 	}
 
 	public class Animator : Behaviour
@@ -59,7 +54,6 @@ namespace UnityEngine
 		[NonSerialized] HashSet<string> triggers = new HashSet<string>();
 		[NonSerialized] Dictionary<string, object> values = new Dictionary<string, object>();
 		public float speed = 1f;
-		public bool applyRootMotion;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get { return controller; } set { controller = value; Restart(); } }
 		internal override void OnEngineEnable() { Restart(); }
@@ -112,8 +106,6 @@ namespace UnityEngine
 		{
 			return controller == null ? new AnimatorStateInfo() : new AnimatorStateInfo { state = state, time = time, len = Length(state) };
 		}
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
-		public bool IsInTransition(int layer) { return false; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
@@ -129,17 +121,11 @@ namespace UnityEngine
 			var s = controller?.states.Keys.FirstOrDefault(k => StringToHash(k) == stateNameHash || StringToHash("Base Layer." + k) == stateNameHash);
 			if (s != null) Play(s, layer, normalizedTime); else Debug.LogWarning("Animator.GotoState: State could not be found");
 		}
-		public void CrossFade(string stateName, float d, int layer = -1) { Play(stateName, layer); }
 
 		public void SetTrigger(string name) { triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void SetBool(string name, bool v) { values[name] = v; }
 		public bool GetBool(string name) { return values.TryGetValue(name, out var v) && v is bool b && b; }
-		public void SetFloat(string name, float v) { values[name] = v; }
-		public float GetFloat(string name) { return values.TryGetValue(name, out var v) && v is float f ? f : 0; }
-		public void SetInteger(string name, int v) { values[name] = v; }
-		public int GetInteger(string name) { return values.TryGetValue(name, out var v) && v is int i ? i : 0; }
-		public void Rebind() { Restart(); }
 
 		public static int StringToHash(string name) { return (int)Texture2D.Crc32(Encoding.UTF8.GetBytes(name)); }
 	}

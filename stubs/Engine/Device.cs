@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { Android = 11 }
 
 	public static class Application
 	{
@@ -15,12 +15,6 @@ namespace UnityEngine
 		public static bool QuitCalled;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool runInBackground;
-		public static int targetFrameRate = -1;
-		public static string version { get { return Environment.GetEnvironmentVariable("ANDROID_VERSION_NAME") ?? "1.0"; } }
 
 		static string tempRoot;
 		// Extra: the data root (UNITY_DATA_ROOT, else a fresh temporary folder for this process).
@@ -47,29 +41,20 @@ namespace UnityEngine
 		internal static void ResetRecorded() { OpenedURLs.Clear(); QuitCalled = false; }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 	public static class Screen
 	{
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static bool fullScreen = true, autorotateToPortrait = true, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
 	}
 
-	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
 	public static class Handheld
 	{
 		public static bool activityIndicatorVisible;
-		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle s) { }
-		public static void StartActivityIndicator() { activityIndicatorVisible = true; }
 		public static void StopActivityIndicator() { activityIndicatorVisible = false; }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		static readonly object gate = new object();
 		static void Write(string prefix, object m)
 		{
@@ -77,21 +62,13 @@ namespace UnityEngine
 			lock (gate) Console.Out.WriteLine(prefix + s);
 		}
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogFormat(string f, params object[] a) { Write("", string.Format(f, a)); }
-		public static void LogWarningFormat(string f, params object[] a) { Write("Warning: ", string.Format(f, a)); }
-		public static void LogErrorFormat(string f, params object[] a) { Write("Error: ", string.Format(f, a)); }
 		public static void LogException(Exception e)
 		{
 			var st = e.StackTrace?.Split('\n')[0].Trim() ?? "";
 			Write("Exception: ", e.GetType().Name + ": " + e.Message + " " + st);
 		}
-		public static void LogException(Exception e, Object context) { LogException(e); }
-		public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
 	}
 
 	public static class Random
@@ -101,8 +78,6 @@ namespace UnityEngine
 		public static int seed { get { return _seed; } set { InitState(value); } }
 		public static void InitState(int s) { _seed = s; rng = new System.Random(s); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-		public static float value { get { return (float)rng.NextDouble(); } }
 	}
 
 	public static class Resources
@@ -114,42 +89,23 @@ namespace UnityEngine
 			if (type == typeof(AudioClip)) return new AudioClip { name = n };
 			return null;
 		}
-		public static Object Load(string path) { return null; }
-		public static void UnloadUnusedAssets() { }
 	}
 
-	public sealed class AudioClip : Object
-	{
-		public float length { get { return 0f; } }
-		public int samples { get { return 0; } }
-		public int channels { get { return 1; } }
-		public int frequency { get { return 44100; } }
-	}
+	public sealed class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool mute, loop, playOnAwake = true;
-		[NonSerialized] bool playing;
-		public bool isPlaying { get { return playing; } }
-		internal override void OnEngineEnable() { if (playOnAwake && clip != null) Play(); }
-		public void Play() { playing = loop; }
-		public void Play(ulong delay) { Play(); }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
-		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
+		public bool playOnAwake = true;
+		public void Play() { }
 	}
 
 	public class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{

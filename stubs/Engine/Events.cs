@@ -6,14 +6,11 @@ using System.Linq;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 a);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		internal List<Delegate> calls = new List<Delegate>();
-		public int GetPersistentEventCount() { return 0; }
-		public void RemoveAllListeners() { calls.Clear(); }
 		internal UnityEventBase CloneFor(Func<Delegate, Delegate> rebind)
 		{
 			var c = (UnityEventBase)MemberwiseClone();
@@ -27,16 +24,7 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke() { Call(d => ((UnityAction)d)()); }
-	}
-
-	[Serializable]
-	public abstract class UnityEvent<T0> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-		public void Invoke(T0 a) { Call(d => ((UnityAction<T0>)d)(a)); }
 	}
 
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
 			}
 		}
 		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -109,9 +108,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { foreach (var c in components) if (c is T x) return x; return default(T); }
 		public Component GetComponent(Type t) { foreach (var c in components) if (t.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (var c in components) if (c.GetType().Name == type) return c; return null; }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type t) { return components.Where(t.IsInstanceOfType).ToArray(); }
 
 		internal void Collect<T>(List<T> l, bool inactive, bool first)
 		{
@@ -122,10 +119,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
 			var l = new List<T>(); Collect(l, includeInactive, true); return l.Count > 0 ? l[0] : default(T);
-		}
-		public Component GetComponentInChildren(Type t, bool includeInactive = false)
-		{
-			var l = new List<Component>(); Collect(l, includeInactive, false); return l.FirstOrDefault(t.IsInstanceOfType);
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -138,7 +131,6 @@ namespace UnityEngine
 				if (includeInactive || t.gameObject.activeInHierarchy) l.AddRange(t.gameObject.components.OfType<T>());
 			return l.ToArray();
 		}
-		public T GetComponentInParent<T>() { var a = GetComponentsInParent<T>(); return a.Length > 0 ? a[0] : default(T); }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -149,11 +141,6 @@ namespace UnityEngine
 					found |= Messages.Send(mb, methodName, value == null ? null : new[] { value }, true);
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var g in GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -180,8 +167,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return all.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
 		internal override void DestroyNow()
 		{

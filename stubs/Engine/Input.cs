@@ -4,22 +4,18 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Home = 278, Menu = 319, Mouse0 = 323, Mouse1 = 324 }
+	public enum TouchPhase { Began, Moved, Ended }
+	public enum KeyCode { Escape = 27, Home = 278, Menu = 319 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
 	{
-		class State { public Touch[] touches = new Touch[0]; public bool held, down, up; public Vector2 delta; }
+		class State { public Touch[] touches = new Touch[0]; public bool held, down; public Vector2 delta; }
 		static readonly Queue<State> queue = new Queue<State>();
 		static State cur = new State();
 		static HashSet<KeyCode> keys = new HashSet<KeyCode>(), pendingKeys = new HashSet<KeyCode>();
@@ -41,13 +37,13 @@ namespace UnityEngine
 			for (int i = 0; i < steps; i++) { p += delta / steps; Enqueue(TouchPhase.Moved, p, delta / steps); }
 			Enqueue(TouchPhase.Ended, p, Vector2.zero);
 		}
-		// Extra: the key goes down and up in the next frame (GetKeyDown and GetKeyUp true there only).
+		// Extra: the key goes down and up in the next frame (GetKeyUp true there only).
 		public static void FeedKey(KeyCode key) { pendingKeys.Add(key); }
 
 		static void Enqueue(TouchPhase ph, Vector2 pos, Vector2 d)
 		{
-			var t = new Touch { position = pos, deltaPosition = d, deltaTime = Time.deltaTime, tapCount = 1, phase = ph };
-			queue.Enqueue(new State { touches = new[] { t }, held = ph != TouchPhase.Ended, down = ph == TouchPhase.Began, up = ph == TouchPhase.Ended, delta = d });
+			var t = new Touch { position = pos, phase = ph };
+			queue.Enqueue(new State { touches = new[] { t }, held = ph != TouchPhase.Ended, down = ph == TouchPhase.Began, delta = d });
 			tail = pos;
 		}
 
@@ -64,17 +60,12 @@ namespace UnityEngine
 			mouse = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		}
 
-		public static bool multiTouchEnabled = true, simulateMouseWithTouches = true;
 		public static int touchCount { get { return cur.touches.Length; } }
 		public static Touch[] touches { get { return (Touch[])cur.touches.Clone(); } }
-		public static Touch GetTouch(int i) { return cur.touches[i]; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool GetMouseButton(int b) { return b == 0 && cur.held; }
 		public static bool GetMouseButtonDown(int b) { return b == 0 && cur.down; }
-		public static bool GetMouseButtonUp(int b) { return b == 0 && cur.up; }
 		public static float GetAxis(string name) { return name == "Mouse X" ? cur.delta.x : name == "Mouse Y" ? cur.delta.y : 0; }
 		public static bool GetKeyUp(KeyCode k) { return keys.Contains(k); }
-		public static bool GetKeyDown(KeyCode k) { return keys.Contains(k); }
-		public static bool GetKey(KeyCode k) { return false; }
 	}
 }

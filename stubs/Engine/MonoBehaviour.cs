@@ -14,19 +14,11 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } internal set { go = value; Player.components.Add(this); } }
 		public Transform transform { get { return go?.transform; } }
 		public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
-		public Component GetComponent(string t) { return go.GetComponent(t); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
-		public void SendMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.SendMessage(m, v, o); }
-		public void BroadcastMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(m, v, o); }
 
 		internal virtual bool isOn { get { return true; } }
 		// The GameObject became active (on) or inactive in hierarchy.
@@ -59,7 +51,6 @@ namespace UnityEngine
 	{
 		bool _enabled = true;
 		public bool enabled { get { return _enabled; } set { if (_enabled == value) return; _enabled = value; SetEnabled(value); } }
-		public bool isActiveAndEnabled { get { return live; } }
 		internal override bool isOn { get { return _enabled; } }
 	}
 
@@ -85,7 +76,6 @@ namespace UnityEngine
 		internal override void OnEngineDestroy() { StopAllCoroutines(); if (awoken) Messages.Send(this, "OnDestroy"); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			var m = Messages.Find(GetType(), methodName, value == null ? 0 : 1);
@@ -93,16 +83,8 @@ namespace UnityEngine
 			var e = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
 			return Coroutine.Start(this, e, methodName);
 		}
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.routine == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
 		public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.method == methodName) c.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
-
-		public void Invoke(string methodName, float time) { Player.invokes.Add(new Player.Invocation { mb = this, method = methodName, at = Time.time + time, rate = -1 }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.invokes.Add(new Player.Invocation { mb = this, method = methodName, at = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { Player.invokes.RemoveAll(i => i.mb == this); }
-		public void CancelInvoke(string methodName) { Player.invokes.RemoveAll(i => i.mb == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Player.invokes.Any(i => i.mb == this && i.method == methodName); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 

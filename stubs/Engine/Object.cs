@@ -25,7 +25,6 @@ namespace UnityEngine
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : o == null && destroyed; }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public int GetInstanceID() { return base.GetHashCode(); }
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj, float t = 0f)
@@ -34,8 +33,6 @@ namespace UnityEngine
 			obj.destroyQueued = true;
 			if (t > 0) Player.delayed.Add((obj, Time.time + t)); else Player.destroyQueue.Add(obj);
 		}
-		public static void DestroyImmediate(Object obj, bool allowAssets = false) { if (!IsNull(obj)) obj.DestroyNow(); }
-		public static void DontDestroyOnLoad(Object obj) { }
 		internal virtual void DestroyNow() { destroyed = true; }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -53,17 +50,13 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Clone(original, tr => { tr.position = position; tr.rotation = rotation; });
-		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 	}
 
 	// Deep copy of a GameObject hierarchy, as Unity's Instantiate does through serialization.
 	static class Cloner
 	{
-		public static Object Clone(Object original, Action<Transform> place)
+		public static Object Clone(Object original)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -75,7 +68,6 @@ namespace UnityEngine
 			root.name = src.name + "(Clone)";
 			root.transform.localPosition = src.transform.position;
 			root.transform.localRotation = src.transform.rotation;
-			place?.Invoke(root.transform);
 			GameObject.roots.Add(root);
 			if (root.activeInHierarchy) GameObject.Propagate(root, true);
 			return map[original];

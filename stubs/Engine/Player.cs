@@ -9,13 +9,7 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get { return Player.Step; } }
-		public static float smoothDeltaTime { get { return Player.Step; } }
-		public static float unscaledDeltaTime { get { return Player.Step; } }
-		public static float unscaledTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1f;
 	}
 
 	// Extra: plays frames. Frame order as Unity's: Start, Update, coroutines, animators, LateUpdate,
@@ -28,8 +22,6 @@ namespace UnityEngine
 		internal static List<(Object o, float at)> delayed = new List<(Object, float)>();
 		internal static List<string> screenshots = new List<string>();
 		internal static List<Action> deviceCallbacks = new List<Action>(); // answers of the device's own threads
-		internal class Invocation { public MonoBehaviour mb; public string method; public float at, rate; }
-		internal static List<Invocation> invokes = new List<Invocation>();
 		internal static event Action OnReset;
 
 		static IEnumerable<T> Live<T>() where T : Component
@@ -44,13 +36,6 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (var mb in Live<MonoBehaviour>()) if (!mb.started && mb.live) { mb.started = true; Messages.Send(mb, "Start"); }
 			foreach (var mb in Live<MonoBehaviour>()) if (mb.started && mb.live) Messages.Send(mb, "Update");
-			foreach (var i in invokes.ToArray())
-			{
-				if (Time.time < i.at - 1e-4f) continue;
-				if (i.rate < 0) invokes.Remove(i); else i.at += Math.Max(i.rate, Step);
-				if (i.mb.destroyed) { invokes.Remove(i); continue; }
-				if (i.mb.live) Messages.Send(i.mb, i.method);
-			}
 			Coroutine.RunAll(false);
 			foreach (var a in Live<Animator>()) if (a.live) a.Advance(Step);
 			foreach (var mb in Live<MonoBehaviour>()) if (mb.started && mb.live) Messages.Send(mb, "LateUpdate");
@@ -91,9 +76,9 @@ namespace UnityEngine
 			for (int k = 0; k < 4; k++) // OnDisable/OnDestroy may make new objects (e.g. singletons)
 				foreach (var g in GameObject.all.ToArray())
 					if (!g.destroyed && !g.transform.root.gameObject.isAsset) { try { g.DestroyNow(); } catch (Exception e) { Debug.LogException(e); } }
-			destroyQueue.Clear(); delayed.Clear(); screenshots.Clear(); deviceCallbacks.Clear(); invokes.Clear();
+			destroyQueue.Clear(); delayed.Clear(); screenshots.Clear(); deviceCallbacks.Clear();
 			Coroutine.running.Clear();
-			Time.frameCount = 0; Time.time = 0; Time.timeScale = 1;
+			Time.frameCount = 0; Time.time = 0;
 			Input.Clear();
 			Application.ResetRecorded();
 			AudioListener.volume = 1;

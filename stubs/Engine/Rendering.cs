@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14, ETC_RGB4 = 34 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -37,11 +37,8 @@ namespace UnityEngine
 		}
 		static int BE(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 		public byte[] EncodeToPNG() { return png != null && BE(png, 16) == width && BE(png, 20) == height ? (byte[])png.Clone() : BlankPng(width, height); }
-		public byte[] EncodeToJPG(int quality = 75) { return EncodeToPNG(); }
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { png = null; }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) { return Color.white; }
 
 		// A white greyscale PNG of w x h.
 		public static byte[] BlankPng(int w, int h)
@@ -63,7 +60,7 @@ namespace UnityEngine
 			Chunk(ms, "IEND", new byte[0]);
 			return ms.ToArray();
 		}
-		static void Put(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
+		internal static void Put(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
 		static void Chunk(Stream s, string type, byte[] data)
 		{
 			var b = new byte[4]; Put(b, 0, data.Length); s.Write(b);
@@ -118,18 +115,13 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public Color color = Color.white;
 		[NonSerialized] Dictionary<string, object> props = new Dictionary<string, object>();
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; props = new Dictionary<string, object>(source.props); }
+		public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); }
 		public Material() { }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string n, Texture t) { props[n] = t; }
 		public Texture GetTexture(string n) { return props.TryGetValue(n, out var v) ? v as Texture : null; }
-		public void SetColor(string n, Color c) { if (n == "_Color") color = c; else props[n] = c; }
-		public Color GetColor(string n) { return n == "_Color" ? color : props.TryGetValue(n, out var v) && v is Color c ? c : Color.white; }
-		public void SetFloat(string n, float f) { props[n] = f; }
-		public float GetFloat(string n) { return props.TryGetValue(n, out var v) && v is float f ? f : 0; }
 	}
 
 	public class Renderer : Component
@@ -139,10 +131,7 @@ namespace UnityEngine
 		bool _enabled = true;
 		Material[] mats = { new Material { name = "Default-Material" } };
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
-		public bool isVisible { get { return visible; } }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { SetMat(value); } }
 		public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); instanced = new bool[mats.Length]; } }
 		public Material material
@@ -168,27 +157,23 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
 		internal virtual float Radius { get { var s = transform.lossyScale; return 0.5f * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one * Radius * 2); } }
 	}
 	public class BoxCollider : Collider
 	{
-		public Vector3 center, size = Vector3.one;
+		public Vector3 size = Vector3.one;
 		internal override float Radius { get { return base.Radius * Math.Max(size.x, Math.Max(size.y, size.z)); } }
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
 		public float distance;
 		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider?.transform; } }
 	}
 
 	public static class Physics
@@ -208,41 +193,22 @@ namespace UnityEngine
 				if (d < 0) d = -b + (float)Math.Sqrt(disc);
 				if (d < 0 || d > maxDistance || d >= best) continue;
 				best = d;
-				var p = ray.GetPoint(d);
-				hit = new RaycastHit { point = p, distance = d, normal = (p - c.transform.position).normalized, collider = c };
+				hit = new RaycastHit { distance = d, collider = c };
 			}
 			return hit.collider != null;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity) { return Raycast(ray, out _, maxDistance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hit, maxDistance); }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public struct Particle
 		{
-			public Vector3 position, velocity, axisOfRotation, rotation3D, angularVelocity3D;
-			public float lifetime, startLifetime, size, rotation, angularVelocity, remainingLifetime;
+			public Vector3 axisOfRotation;
 			public Color32 color;
-			public Color32 startColor { get { return color; } set { color = value; } }
-			public float startSize { get { return size; } set { size = value; } }
 		}
 		[NonSerialized] Particle[] particles = new Particle[0];
-		[NonSerialized] bool playing;
-		public bool playOnAwake = true, loop = true;
 		public int maxParticles = 1000;
-		public float duration = 5f, startLifetime = 5f, startSpeed = 5f, startSize = 1f, startDelay, playbackSpeed = 1f;
-		public Color startColor = Color.white;
-		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public int particleCount { get { return particles.Length; } }
-		internal override void OnEngineEnable() { if (playOnAwake) playing = true; }
-		IEnumerable<ParticleSystem> Tree(bool children) { return children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
-		public void Play(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.playing = true; }
-		public void Stop(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.playing = false; }
-		public void Pause(bool withChildren = true) { Stop(withChildren); }
-		public void Clear(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.particles = new Particle[0]; }
-		public bool IsAlive(bool withChildren = true) { return Tree(withChildren).Any(p => p.playing || p.particles.Length > 0); }
+		public void Play(bool withChildren = true) { }
 		public int GetParticles(Particle[] dest)
 		{
 			int n = Math.Min(dest.Length, particles.Length);
@@ -252,28 +218,14 @@ namespace UnityEngine
 		public void SetParticles(Particle[] src, int size) { particles = src.Take(Math.Min(size, maxParticles)).ToArray(); }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2 }
 
 	// A pinhole looking down +z from its position; vertical field of view fieldOfView on the 1080x1920 screen.
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
-		public bool orthographic;
+		public float fieldOfView = 60f;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-		public int cullingMask = -1;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
-		public static Camera main
-		{
-			get
-			{
-				var cams = allCameras;
-				return cams.FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
-			}
-		}
-		public static Camera[] allCameras { get { return Player.components.OfType<Camera>().Where(c => c.live).ToArray(); } }
 		float Half { get { return (float)Math.Tan(fieldOfView * Math.PI / 360); } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -293,6 +245,5 @@ namespace UnityEngine
 			var o = transform.position;
 			return new Ray(o, ScreenToWorldPoint(new Vector3(p.x, p.y, 1)) - o);
 		}
-		public void Render() { }
 	}
 }

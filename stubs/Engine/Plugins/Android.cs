@@ -37,7 +37,6 @@ namespace UnityEngine
 			if (!fields.TryGetValue(fieldName, out v)) throw new AndroidJavaException("java.lang.NoSuchFieldError: " + fieldName);
 			return (T)v;
 		}
-		public void Set<T>(string fieldName, T val) { fields[fieldName] = val; }
 		public T GetStatic<T>(string fieldName) { return (T)AndroidDevice.GetStatic(className, fieldName); }
 		public void SetStatic<T>(string fieldName, T val) { AndroidDevice.statics[className + "." + fieldName] = val; }
 		public void Dispose() { }
@@ -184,14 +183,7 @@ namespace UnityEngine
 			byte[] b = File.ReadAllBytes(path);
 			if (b.Length < 33) return;
 			for (int i = 0; i < 4; i++) { byte t = b[16 + i]; b[16 + i] = b[20 + i]; b[20 + i] = t; }
-			uint crc = 0xFFFFFFFF;
-			for (int i = 12; i < 29; i++)
-			{
-				crc ^= b[i];
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-			}
-			crc ^= 0xFFFFFFFF;
-			for (int i = 0; i < 4; i++) b[29 + i] = (byte)(crc >> (24 - 8 * i));
+			Texture2D.Put(b, 29, (int)Texture2D.Crc32(b[12..29]));
 			File.WriteAllBytes(path, b);
 			Debug.Log("ScreenCamera rotated " + path + " by " + degrees);
 		}

@@ -26,32 +26,13 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
-		bool unloaded;
 
 		AssetBundle() { }
 
 		public Object Load(string name)
 		{
 			Object o;
-			return !unloaded && name != null && assets.TryGetValue(name, out o) ? o : null;
-		}
-		public Object Load(string name, Type type)
-		{
-			Object o = Load(name);
-			return o != null && type.IsInstanceOfType(o) ? o : null;
-		}
-		public Object LoadAsset(string name) { return Load(name); }
-		public Object LoadAsset(string name, Type type) { return Load(name, type); }
-		public T LoadAsset<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
-		public bool Contains(string name) { return !unloaded && assets.ContainsKey(name); }
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			if (unloadAllLoadedObjects)
-				foreach (Object o in assets.Values) DestroyImmediate(o);
-			assets.Clear();
-			unloaded = true;
-			DestroyImmediate(this);
+			return name != null && assets.TryGetValue(name, out o) ? o : null;
 		}
 
 		internal static AssetBundle Parse(byte[] data, string url)

@@ -39,7 +39,5 @@ namespace MiniJSON
 			default: return null;
 			}
 		}
-
-		public static string Serialize(object obj) { return JsonSerializer.Serialize(obj); }
 	}
 }

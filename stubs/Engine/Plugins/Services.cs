@@ -11,7 +11,6 @@ public class EventHitBuilder
 	public EventHitBuilder SetEventCategory(string s) { category = s; return this; }
 	public EventHitBuilder SetEventAction(string s) { action = s; return this; }
 	public EventHitBuilder SetEventLabel(string s) { label = s; return this; }
-	public EventHitBuilder SetEventValue(long v) { value = v; return this; }
 }
 
 public class GoogleAnalyticsV3

@@ -12,7 +12,7 @@ namespace Vuforia
 {
 	public static class VuforiaUnity
 	{
-		public enum StorageType { APP_RESOURCE, STORAGE_APP, STORAGE_ABSOLUTE }
+		public enum StorageType { STORAGE_ABSOLUTE }
 	}
 
 	public static class VuforiaRuntimeUtilities
@@ -35,7 +35,7 @@ namespace Vuforia
 
 	public class TrackableBehaviour : MonoBehaviour
 	{
-		public enum Status { NOT_FOUND = -1, UNKNOWN, UNDEFINED, DETECTED, TRACKED, EXTENDED_TRACKED }
+		public enum Status { NOT_FOUND = -1, UNKNOWN, DETECTED = 2, TRACKED, EXTENDED_TRACKED }
 
 		readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
 		public Trackable Trackable { get; internal set; }
@@ -47,7 +47,6 @@ namespace Vuforia
 			handlers.Add(handler);
 			handler.OnTrackableStateChanged(Status.UNKNOWN, CurrentStatus);
 		}
-		public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler) { return handlers.Remove(handler); }
 
 		public void OnTrackerUpdate(Status newStatus)
 		{
@@ -87,8 +86,6 @@ namespace Vuforia
 	public abstract class Tracker
 	{
 		public bool IsActive { get; protected set; }
-		public abstract bool Start();
-		public abstract void Stop();
 	}
 
 	public class ObjectTracker : Tracker
@@ -135,8 +132,8 @@ namespace Vuforia
 			return true;
 		}
 
-		public override bool Start() { IsActive = true; return true; }
-		public override void Stop() { IsActive = false; }
+		public bool Start() { IsActive = true; return true; }
+		public void Stop() { IsActive = false; }
 	}
 
 	public class StateManager
@@ -155,7 +152,6 @@ namespace Vuforia
 		readonly StateManager stateManager = new StateManager();
 
 		public T GetTracker<T>() where T : Tracker { return objectTracker as T; }
-		public T InitTracker<T>() where T : Tracker { return GetTracker<T>(); }
 		public StateManager GetStateManager() { return stateManager; }
 	}
 }

@@ -24,24 +24,9 @@ namespace UnityEngine
 	public class WWWForm
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		internal readonly List<(string field, byte[] data, string file, string mime)> files = new List<(string, byte[], string, string)>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream")); }
 
-		internal HttpContent ToContent()
-		{
-			if (files.Count == 0) return new FormUrlEncodedContent(fields);
-			var m = new MultipartFormDataContent();
-			foreach (var f in fields) m.Add(new StringContent(f.Value), f.Key);
-			foreach (var f in files)
-			{
-				var b = new ByteArrayContent(f.data);
-				b.Headers.TryAddWithoutValidation("Content-Type", f.mime);
-				m.Add(b, f.field, f.file);
-			}
-			return m;
-		}
+		internal HttpContent ToContent() { return new FormUrlEncodedContent(fields); }
 	}
 
 	public class WWW : IDisposable
@@ -52,20 +37,8 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public float uploadProgress { get { return 1f; } }
 		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public Texture2D texture
-		{
-			get
-			{
-				var t = new Texture2D(2, 2);
-				t.LoadImage(bytes);
-				return t;
-			}
-		}
 		AssetBundle bundle;
 		public AssetBundle assetBundle { get { return bundle ?? (bundle = AssetBundle.Parse(bytes, url)); } }
 
