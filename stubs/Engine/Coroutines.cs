@@ -7,20 +7,10 @@ namespace UnityEngine
 {
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal string method;
 		internal bool done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -38,7 +28,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = mb, routine = routine, method = method };
+			var c = new Coroutine { owner = mb, method = method };
 			c.stack.Push(routine);
 			mb.coroutines.Add(c);
 			running.Add(c);
@@ -60,11 +50,10 @@ namespace UnityEngine
 			foreach (var w in waiters.ToArray()) if (!w.done) w.Step();
 		}
 
-		internal bool Ready(bool endOfFrame)
+		internal bool Ready()
 		{
 			if (done || stack.Count == 0) return false;
-			if (wait is WaitForEndOfFrame) return endOfFrame;
-			if (endOfFrame || Time.frameCount <= yieldFrame) return false;
+			if (Time.frameCount <= yieldFrame) return false;
 			if (wait is WaitForSeconds) return Time.time >= until - 1e-4f;
 			if (wait is Coroutine c) return c.done;
 			return true;
@@ -95,10 +84,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void RunAll(bool endOfFrame)
+		internal static void RunAll()
 		{
 			foreach (var c in running.ToArray())
-				if (c.Ready(endOfFrame) && (c.owner.go == null || c.owner.go.activeInHierarchy)) c.Step();
+				if (c.Ready() && (c.owner.go == null || c.owner.go.activeInHierarchy)) c.Step();
 		}
 	}
 }

@@ -49,8 +49,7 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
-		public static bool activityIndicatorVisible;
-		public static void StopActivityIndicator() { activityIndicatorVisible = false; }
+		public static void StopActivityIndicator() { }
 	}
 
 	public static class Debug

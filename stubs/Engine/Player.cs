@@ -13,7 +13,7 @@ namespace UnityEngine
 	}
 
 	// Extra: plays frames. Frame order as Unity's: Start, Update, coroutines, animators, LateUpdate,
-	// visibility messages, end-of-frame coroutines, screenshots, device callbacks, destruction.
+	// visibility messages, screenshots, device callbacks, destruction.
 	public static class Player
 	{
 		public const float Step = 1f / 30f;
@@ -36,7 +36,7 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (var mb in Live<MonoBehaviour>()) if (!mb.started && mb.live) { mb.started = true; Messages.Send(mb, "Start"); }
 			foreach (var mb in Live<MonoBehaviour>()) if (mb.started && mb.live) Messages.Send(mb, "Update");
-			Coroutine.RunAll(false);
+			Coroutine.RunAll();
 			foreach (var a in Live<Animator>()) if (a.live) a.Advance(Step);
 			foreach (var mb in Live<MonoBehaviour>()) if (mb.started && mb.live) Messages.Send(mb, "LateUpdate");
 			foreach (var r in components.OfType<Renderer>().ToArray())
@@ -47,7 +47,6 @@ namespace UnityEngine
 				r.visible = v;
 				foreach (var mb in r.gameObject.components.OfType<MonoBehaviour>().ToArray()) Messages.Send(mb, v ? "OnBecameVisible" : "OnBecameInvisible");
 			}
-			Coroutine.RunAll(true);
 			foreach (var s in screenshots.ToArray()) Texture2D.WriteBlankPng(s, Screen.width, Screen.height);
 			screenshots.Clear();
 			var calls = deviceCallbacks.ToArray();
@@ -82,7 +81,6 @@ namespace UnityEngine
 			Input.Clear();
 			Application.ResetRecorded();
 			AudioListener.volume = 1;
-			Handheld.activityIndicatorVisible = false;
 			UnityEngine.EventSystems.EventSystem.current = null;
 			Random.InitState(0);
 			OnReset?.Invoke();

@@ -19,9 +19,8 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		[NonSerialized] internal byte[] png;
-		public TextureFormat format = TextureFormat.RGBA32;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
 		Texture2D() { }
 
 		public bool LoadImage(byte[] data)

@@ -30,7 +30,6 @@ namespace Vuforia
 	public class Trackable
 	{
 		public string Name { get; internal set; }
-		public int ID { get; internal set; }
 	}
 
 	public class TrackableBehaviour : MonoBehaviour
@@ -70,7 +69,7 @@ namespace Vuforia
 			if (!File.Exists(path) || !File.Exists(System.IO.Path.ChangeExtension(path, ".dat"))) return false;
 			var found = new List<Trackable>();
 			foreach (Match m in Regex.Matches(File.ReadAllText(path), "<ImageTarget\\b[^>]*?\\bname\\s*=\\s*\"([^\"]*)\""))
-				found.Add(new Trackable { Name = m.Groups[1].Value, ID = found.Count + 1 });
+				found.Add(new Trackable { Name = m.Groups[1].Value });
 			if (found.Count == 0) return false;
 			trackables.Clear();
 			trackables.AddRange(found);

@@ -7,7 +7,7 @@ public class WebViewController : MonoBehaviour
 {
 	string _url;
 	public string pageText;
-	public int marginLeft, marginTop, marginRight, marginBottom;
+	public int marginTop;
 
 	public string url
 	{
@@ -29,7 +29,7 @@ public class WebViewController : MonoBehaviour
 
 	public void setMargin(int left, int top, int right, int bottom)
 	{
-		marginLeft = left; marginTop = top; marginRight = right; marginBottom = bottom;
+		marginTop = top;
 	}
 
 	public void closeWebView()
