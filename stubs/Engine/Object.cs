@@ -35,13 +35,7 @@ namespace UnityEngine
 		}
 		internal virtual void DestroyNow() { destroyed = true; }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type t)
-		{
-			foreach (var go in GameObject.all.ToArray())
-				if (go.activeInHierarchy) foreach (var c in go.components) if (t.IsInstanceOfType(c)) return c;
-			return null;
-		}
+		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			var l = new List<T>();
