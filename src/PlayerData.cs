@@ -1074,6 +1074,7 @@ public class PlayerData : Singleton<PlayerData> {
 						deviceId = json[DEVICE_ID].ToString();
 						PreviewLabs.PlayerPrefs.SetString(USER_ID, UserId);
 						PreviewLabs.PlayerPrefs.SetString(DEVICE_ID, DeviceId);
+						PreviewLabs.PlayerPrefs.Flush();
 
 						if (callback != null)
 						{

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using ShopServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,10 +39,25 @@ public class ModeTests : AppTest
 		return Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0];
 	}
 
+	static int Int(byte[] b, int i)
+	{
+		return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
+	}
+
+	/// <summary>The width and height of a PNG whose inflated rows fill that size, each behind a known filter.</summary>
 	static int[] PngSize(string file)
 	{
 		byte[] b = File.ReadAllBytes(file);
-		return new[] { b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23] };
+		int w = Int(b, 16), h = Int(b, 20), row = w * new[] { 1, 0, 3, 1, 2, 0, 4 }[b[25]] * b[24] / 8 + 1;
+		var idat = new MemoryStream();
+		for (int i = 8; i < b.Length; i += 12 + Int(b, i))
+			if (Encoding.ASCII.GetString(b, i + 4, 4) == "IDAT") idat.Write(b, i + 8, Int(b, i));
+		idat.Position = 0;
+		var rows = new MemoryStream();
+		using (var z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(rows);
+		Assert.Equal(h * row, rows.Length);
+		for (int y = 0; y < h; y++) Assert.InRange(rows.GetBuffer()[y * row], 0, 4);
+		return new[] { w, h };
 	}
 
 	/// <summary>Runs body against a server on a changed copy of the data folder.</summary>

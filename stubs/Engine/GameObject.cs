@@ -62,7 +62,9 @@ namespace UnityEngine
 			if (before != after) Propagate(this, after);
 		}
 
-		// Sends Awake/OnEnable or OnDisable down a subtree whose activeInHierarchy changed.
+		// Sends Awake/OnEnable or OnDisable down a subtree whose activeInHierarchy changed. Switching
+		// off reaches every child, also one that an OnDisable above switched off meanwhile: only
+		// its components that are still enabled get OnDisable.
 		internal static void Propagate(GameObject go, bool on)
 		{
 			foreach (var c in go.components.ToArray())
@@ -71,7 +73,7 @@ namespace UnityEngine
 				if (!c.destroyed) c.HierarchyChanged(on);
 			}
 			foreach (var ch in go.transform.children.ToArray())
-				if (ch.gameObject.activeSelf0 && ch.gameObject.activeInHierarchy == on) Propagate(ch.gameObject, on);
+				if ((ch.gameObject.activeSelf0 || !on) && ch.gameObject.activeInHierarchy == on) Propagate(ch.gameObject, on);
 		}
 
 		internal void SwapToRect()

@@ -34,7 +34,7 @@ namespace UnityEngine
 			width = 8; height = 8; png = null;
 			return false;
 		}
-		static int BE(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
+		internal static int BE(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 		public byte[] EncodeToPNG() { return png != null && BE(png, 16) == width && BE(png, 20) == height ? (byte[])png.Clone() : BlankPng(width, height); }
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { png = null; }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
@@ -60,7 +60,7 @@ namespace UnityEngine
 			return ms.ToArray();
 		}
 		internal static void Put(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
-		static void Chunk(Stream s, string type, byte[] data)
+		internal static void Chunk(Stream s, string type, byte[] data)
 		{
 			var b = new byte[4]; Put(b, 0, data.Length); s.Write(b);
 			var td = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();

@@ -310,7 +310,7 @@ namespace ShopServer
 					}
 				case "complete_device_move":
 					{
-						string token = Need(p, "token").Trim();
+						string token = (p["token"] ?? "").Trim();
 						if ((u = Identify(p, out error)) == null) return error;
 						if (!moveTokens.TryGetValue(token, out string ownerId) || !users.TryGetValue(ownerId, out var owner))
 							return Error(400, 4, "the transfer code is wrong");

@@ -6,7 +6,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -176,15 +179,51 @@ namespace UnityEngine
 			throw new AndroidJavaException("java.lang.NoSuchMethodError: " + cls + "." + method);
 		}
 
-		// A quarter turn swaps the PNG's width and height (IHDR, with its CRC rewritten).
+		// Turns an 8-bit, non-interlaced PNG by a multiple of 90 degrees (positive = clockwise): the
+		// rows are inflated and unfiltered, the pixels turned and the rows deflated again, unfiltered,
+		// into one IDAT; IHDR takes the turned size, the other chunks stay.
 		static void RotatePng(string path, int degrees)
 		{
-			if (degrees % 180 == 0 || !File.Exists(path)) return;
+			int turn = (degrees / 90 % 4 + 4) % 4;
+			if (turn == 0 || !File.Exists(path)) return;
 			byte[] b = File.ReadAllBytes(path);
-			if (b.Length < 33) return;
-			for (int i = 0; i < 4; i++) { byte t = b[16 + i]; b[16 + i] = b[20 + i]; b[20 + i] = t; }
-			Texture2D.Put(b, 29, (int)Texture2D.Crc32(b[12..29]));
-			File.WriteAllBytes(path, b);
+			var chunks = new List<(string type, byte[] data)>();
+			for (int i = 8; i + 12 <= b.Length; i += 12 + Texture2D.BE(b, i))
+				chunks.Add((Encoding.ASCII.GetString(b, i + 4, 4), b[(i + 8)..(i + 8 + Texture2D.BE(b, i))]));
+			byte[] ihdr = chunks[0].data;
+			int w = Texture2D.BE(ihdr, 0), h = Texture2D.BE(ihdr, 4);
+			int bpp = new[] { 1, 0, 3, 1, 2, 0, 4 }[ihdr[9]] * ihdr[8] / 8, stride = w * bpp;
+			var raw = new MemoryStream();
+			using (var z = new ZLibStream(new MemoryStream(chunks.Where(c => c.type == "IDAT").SelectMany(c => c.data).ToArray()), CompressionMode.Decompress)) z.CopyTo(raw);
+			byte[] r = raw.ToArray(), px = new byte[h * stride];
+			for (int y = 0; y < h; y++)
+				for (int x = 0; x < stride; x++)
+				{
+					int a = x >= bpp ? px[y * stride + x - bpp] : 0, u = y > 0 ? px[(y - 1) * stride + x] : 0, c = x >= bpp && y > 0 ? px[(y - 1) * stride + x - bpp] : 0;
+					int pa = Math.Abs(u - c), pb = Math.Abs(a - c), pc = Math.Abs(a + u - 2 * c), f = r[y * (stride + 1)];
+					int predicted = f == 1 ? a : f == 2 ? u : f == 3 ? (a + u) / 2 : f == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? u : c) : 0;
+					px[y * stride + x] = (byte)(r[y * (stride + 1) + 1 + x] + predicted);
+				}
+			int tw = turn == 2 ? w : h, th = turn == 2 ? h : w;
+			var rows = new MemoryStream();
+			using (var z = new ZLibStream(rows, CompressionLevel.Fastest, true))
+				for (int ty = 0; ty < th; ty++)
+				{
+					z.WriteByte(0);
+					for (int tx = 0; tx < tw; tx++)
+					{
+						int x = turn == 1 ? ty : turn == 2 ? w - 1 - tx : w - 1 - ty, y = turn == 1 ? h - 1 - tx : turn == 2 ? h - 1 - ty : tx;
+						z.Write(px, y * stride + x * bpp, bpp);
+					}
+				}
+			Texture2D.Put(ihdr, 0, tw); Texture2D.Put(ihdr, 4, th);
+			var png = new MemoryStream();
+			png.Write(b, 0, 8);
+			bool idat = false;
+			foreach (var chunk in chunks)
+				if (chunk.type != "IDAT") Texture2D.Chunk(png, chunk.type, chunk.data);
+				else if (!idat) { Texture2D.Chunk(png, "IDAT", rows.ToArray()); idat = true; }
+			File.WriteAllBytes(path, png.ToArray());
 			Debug.Log("ScreenCamera rotated " + path + " by " + degrees);
 		}
 	}
