@@ -136,7 +136,7 @@ public class LangPatch {
     new LangData("02_menu_frequentlyaskedquestions", "TopMenuListView/MenuList/Content/FaqButton/", "LangStr"),
     new LangData("02_menu_termsofusage", "TopMenuListView/MenuList/Content/PlayingInfoButton/", "LangStr"),
     new LangData("02_menu_licenseinformation", "TopMenuListView/MenuList/Content/LisenceButton/", "LangStr"),
-    new LangData("02_menu_UNIQLOonlinestore", "TopMenuListView/MenuList/Content/NordedexWebAccessButton/", "LangStr"),
+    new LangData("02_menu_Nordedexonlinestore", "TopMenuListView/MenuList/Content/NordedexWebAccessButton/", "LangStr"),
     new LangData("04_setting_digitalparticipationbadges-", "BadgeView/ReturnNavBar/", "LangStrTitle"),
     new LangData("04_setting_02_youwillreceiveone", "BadgeView/ReturnNavBar/", "LangStrDescription"),
     new LangData("05_catch_04_02_character", "GetCharaListView/ReturnNavBar/", "LangStrTitle"),
@@ -185,7 +185,7 @@ public class LangPatch {
       GameObject obj = viewlistGO.transform.FindChild(replacedata.targetFolder + replacedata.targetObj).gameObject;
 
       //pngが存在しない場合はテキストを非表示にする
-      if(replacedata.replacePNGName.Equals("02_menu_UNIQLOonlinestore" )){
+      if(replacedata.replacePNGName.Equals("02_menu_Nordedexonlinestore" )){
         if(null == sprite){
           obj.SetActive(false);//不要なテキスト用gameobjを
           viewlistGO.transform.FindChild(replacedata.targetFolder).gameObject.SetActive(false);

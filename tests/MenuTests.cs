@@ -128,7 +128,8 @@ public class MenuTests : AppTest
 		FirstRunToMenu();
 		OpenMenu();
 		Func<int> urls = () => Application.OpenedURLs.Count;
-		Gate(Commands.Find(T).GetComponent<TopMenuListViewController>().CallStore, urls);
+		Assert.Equal("02_menu_Nordedexonlinestore", Texture(M + "NordedexWebAccessButton/LangStr"));
+		Gate(() => Run("click " + M + "NordedexWebAccessButton"), urls);
 		Assert.Equal("https://www.shop.example/cn", LastUrl);
 
 		string c = V + "GetCharaListView/";

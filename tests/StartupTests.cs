@@ -129,6 +129,7 @@ public class StartupTests : AppTest
 		Image menu = View("TopMenuListView/MenuNavBar/MenuOpenButton").GetComponent<Image>();
 		Assert.Equal("02_menu_menu", menu.sprite.texture.name);
 		Assert.Equal(172f, menu.rectTransform.sizeDelta.x);
+		Assert.Equal("02_menu_Nordedexonlinestore", View("TopMenuListView/MenuList/Content/NordedexWebAccessButton/LangStr").GetComponent<Image>().sprite.texture.name);
 		Assert.False(Active(V + "CountrySelectView"));
 		Assert.Contains("[00_language_choice_03_CNmoji_01]", Run("tree"));
 		Press(V + "CountryConfView/Start");
