@@ -58,6 +58,8 @@ public class ContryConfViewController : MonoBehaviour
 			case PlayerData.START_RESULT_CODE.ERROR_NETWORK:
 			{
 				Handheld.StopActivityIndicator();
+				this.isDone = false;
+				this.isLoading = false;
 				break;
 			}
 			case PlayerData.START_RESULT_CODE.ERROR_ACCOUNT_LOCK:
@@ -71,8 +73,8 @@ public class ContryConfViewController : MonoBehaviour
 			}
 			case PlayerData.START_RESULT_CODE.ERROR_OTHER:
 			{
-				// A general error retries without limit. A network error only stops the indicator
-				// and waits.
+				// A general error retries without limit. A network error stops the indicator and
+				// waits for done to be pressed again.
 				base.StartCoroutine(this.Load());
 				break;
 			}

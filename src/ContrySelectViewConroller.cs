@@ -77,8 +77,8 @@ public class ContrySelectViewConroller : MonoBehaviour
 
 	public void done(int index)
 	{
-		// isClick accepts only the first tap. It resets only in OnEnable, so if the country fetch
-		// fails the view stays locked.
+		// isClick accepts only the first tap until the country fetch fails or the view is enabled
+		// again.
 		if (!this.isClick)
 		{
 			base.StartCoroutine(IndicatorManager.ShowIndicator());
@@ -99,6 +99,11 @@ public class ContrySelectViewConroller : MonoBehaviour
 			if (result == PlayerData.RESULT_CODE.SUCCESS)
 			{
 				base.StartCoroutine(Singleton<Controller>.Instance.DownloadLangAssetBundle(new Controller.LangCallback(() => this.isDone = true)));
+			}
+			else
+			{
+				base.StartCoroutine(IndicatorManager.StopIndicator());
+				this.isClick = false;
 			}
 		}), PlayerPrefs.GetString("domain"));
 		yield return new WaitForSeconds(0f);

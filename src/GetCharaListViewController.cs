@@ -56,10 +56,10 @@ public class GetCharaListViewController : MonoBehaviour
                 Button button = bunner.GetComponent<Button>();
                 if (button == null)
                 {
-                    // A listener is added on every enable without removing old ones, so each tap
-                    // runs once per enable so far.
                     button = bunner.AddComponent<Button>();
                 }
+                // The listener of an earlier enable is removed, so each tap runs it once.
+                button.onClick.RemoveAllListeners();
                 button.onClick.AddListener(() => { 
                     GameObject uiCamera = GameObject.Find("UICamera").gameObject;
                     // Opening the link needs the parental check; isOpen blocks repeat alerts until

@@ -15,7 +15,7 @@ public class IndicatorManager : MonoBehaviour
 	}
 
 	public static IndicatorManager getInstcance() {
-		if (instance == null)
+		if (object.ReferenceEquals (instance, null))
 			instance = new IndicatorManager ();
 		return instance;
 	}

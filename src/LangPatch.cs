@@ -296,7 +296,7 @@ public class LangPatch {
 
     //差し替え対象のリスト
     LangData[] TitleImg = new LangData[] {
-    new LangData("04_setting_08_licenseinformation", "ContentWebView/ReturnNavBar/", "LangStr"),//利用規約
+    new LangData("04_setting_07_privacypolicy", "ContentWebView/ReturnNavBar/", "LangStr"),//プライバシーポリシー
     new LangData("04_setting_08_licenseinformation", "ContentWebView/ReturnNavBar/", "LangStr"),//ライセンス情報
     new LangData("04_setting_05_frequentlyaskedquestions", "ContentWebView/ReturnNavBar/", "LangStr"),//よくあるご質問
     new LangData("04_setting_06_termsofusage", "ContentWebView/ReturnNavBar/", "LangStr"),//プライバー

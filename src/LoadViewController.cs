@@ -48,6 +48,11 @@ public class LoadViewController : MonoBehaviour
 
     void OnDisable()
     {
+        if (this.campaignImage.sprite != null)
+        {
+            Destroy(this.campaignImage.sprite.texture);
+            Destroy(this.campaignImage.sprite);
+        }
         this.campaignImage.sprite = null;
     }
 

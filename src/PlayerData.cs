@@ -142,7 +142,12 @@ public class PlayerData : Singleton<PlayerData> {
 			// value at 0.
 			if (status == 200)
 			{
-				var user = json["user"] as Dictionary<string, object>;
+				var user = json.ContainsKey("user") ? json["user"] as Dictionary<string, object> : null;
+				if (user == null)
+				{
+					callback(false);
+					return;
+				}
 				int user_status = 1;
 				if ((user["user_status"]) is string) {
 					int.TryParse(user["user_status"] as string, out user_status);
@@ -310,7 +315,7 @@ public class PlayerData : Singleton<PlayerData> {
 			int status = (int)(long)json["status"];
 			if (status == 200)
 			{
-				var user = json["user"] as Dictionary<string, object>;
+				var user = json.ContainsKey("user") ? json["user"] as Dictionary<string, object> : null;
 				// A response without a user object is treated as a locked account rather than a
 				// network error.
 				if (user == null)
@@ -361,9 +366,7 @@ public class PlayerData : Singleton<PlayerData> {
 			if (code != 200)
 			{
 				Debug.Log("appData code: " + code + ", result: " + result);
-				// A failure here reports through the start-up callback stored by appStart, not
-				// through this method's callback, which is called only on success.
-				_callback(START_RESULT_CODE.ERROR_NETWORK);
+				callback(RESULT_CODE.ERROR_NETWORK);
 				return;
 			}
 			
@@ -459,11 +462,9 @@ public class PlayerData : Singleton<PlayerData> {
 			char[] separator = {'.'};
 			
 			string[] version = bundleVersion.Split(separator);
-			// Joins only the first two dot-separated parts, so "1.10" becomes 110 and "2.0"
-			// becomes 20; a third part is ignored, and a version with no dot throws on version[1].
-			string editVersion = version[0]+version[1];
-			
-			return int.Parse(editVersion);
+			// Weighs only the first two dot-separated parts, so "1.10" becomes 10010 and "2.0"
+			// becomes 20000; a third part is ignored, and a version with no dot throws on version[1].
+			return int.Parse(version[0]) * 10000 + int.Parse(version[1]);
 		}
 
 
@@ -558,6 +559,10 @@ public class PlayerData : Singleton<PlayerData> {
 						{
 							callback(code);
 						}, url_str, path, key, image_ver));
+				}
+				else
+				{
+						callback(RESULT_CODE.SUCCESS);
 				}
 		}
 
@@ -1015,9 +1020,16 @@ public class PlayerData : Singleton<PlayerData> {
 
 		private IEnumerator downloadBatchAlertImg(notify callback, string url, int version)
 		{
-				// An empty alert url ends without calling back, so the caller gets no result in
-				// that case.
-				if (url.Equals(string.Empty)) yield break;
+				// An empty alert url has no image to show, so the caller gets ERROR_OTHER, as for a
+				// badge held already.
+				if (url.Equals(string.Empty))
+				{
+						if (callback != null)
+						{
+								callback(RESULT_CODE.ERROR_OTHER);
+						}
+						yield break;
+				}
 
 				WWW www = new WWW(url);
 				yield return www;

@@ -82,6 +82,7 @@ public class ViewAnimation : MonoBehaviour
     void OnApplicationPause (bool pauseStatus)
     {
         Debug.Log("pauseStatus is " + pauseStatus);
+        if (anim == null) return;
 
         if (pauseStatus == true) {
             animNameHash = (int)anim.GetCurrentAnimatorStateInfo(0).nameHash;

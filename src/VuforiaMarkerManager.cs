@@ -42,6 +42,8 @@ public class VuforiaMarkerManager : MonoBehaviour
 	public void DownloadMarker()
 	{
 		this.isLoadEnd = false;
+		VuforiaMarkerManager.isDatLoad = false;
+		VuforiaMarkerManager.isXmlLoad = false;
 		string str = Singleton<PlayerData>.Instance.getCampainData("marker_data_url") as string;
 		int num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_data_version");
 		// A download happens when the stored version is lower than the campaign's or the file is
@@ -49,17 +51,19 @@ public class VuforiaMarkerManager : MonoBehaviour
 		// on disk.
 		if (PlayerPrefs.GetInt("markerDataVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.dat"))
 		{
-			// The version is stored before the download finishes, so if it fails the next run
-			// still downloads only when Main.dat is missing.
-			PlayerPrefs.SetInt("markerDataVersion", num);
 			string str1 = str;
 			// The callbacks are cached in static fields and built once, so every instance shares
-			// the same write target.
+			// the same write target. A failed download hands on null: the file and its stored
+			// version stay as they were, so the next run downloads again.
 			if (VuforiaMarkerManager.di == null)
 			{
 				VuforiaMarkerManager.di = (byte[] data) => {
 					Debug.Log("marker finished");
-					File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.dat"), data);
+					if (data != null)
+					{
+						File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.dat"), data);
+						PlayerPrefs.SetInt("markerDataVersion", (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_data_version"));
+					}
 					isDatLoad = true;
 				};
 			}
@@ -74,13 +78,16 @@ public class VuforiaMarkerManager : MonoBehaviour
 		num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_xml_version");
 		if (PlayerPrefs.GetInt("markerXmlVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.xml"))
 		{
-			PlayerPrefs.SetInt("markerXmlVersion", num);
 			string str2 = str;
 			if (VuforiaMarkerManager.dj == null)
 			{
 				VuforiaMarkerManager.dj = (byte[] data) => {
 					Debug.Log("xml finished");
-					File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.xml"), data);
+					if (data != null)
+					{
+						File.WriteAllBytes(string.Concat(Application.persistentDataPath, "/marker/Main.xml"), data);
+						PlayerPrefs.SetInt("markerXmlVersion", (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_xml_version"));
+					}
 					isXmlLoad = true;
 				};
 			}
@@ -91,8 +98,8 @@ public class VuforiaMarkerManager : MonoBehaviour
 			UnityEngine.Debug.Log("already xml downloading");
 			VuforiaMarkerManager.isXmlLoad = true;
 		}
-		// LoadMarker waits for both flags. If either download fails, its flag stays false and the
-		// wait never ends.
+		// LoadMarker waits for both flags; a failed download sets its flag too, and the files
+		// already on disk are loaded.
 		base.StartCoroutine(this.LoadMarker());
 	}
 
@@ -112,6 +119,7 @@ public class VuforiaMarkerManager : MonoBehaviour
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				UnityEngine.Debug.Log(string.Concat("WWW error : ", www.error));
+				callback(null);
 			}
 			else
 			{

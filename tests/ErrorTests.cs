@@ -18,7 +18,7 @@ public class ErrorTests : AppTest
 	}
 
 	/// <summary>A copy of the server's data folder.</summary>
-	static string CopyData()
+	internal static string CopyData()
 	{
 		string dir = NewDevice();
 		foreach (string f in Directory.GetFiles(ListTests.Data, "*", SearchOption.AllDirectories))
@@ -84,6 +84,35 @@ public class ErrorTests : AppTest
 			}
 			finally { Redirect(Server.BaseUrl); }
 		}
+	}
+
+	[Fact]
+	public void AUserCheckAnsweredWithoutAUserReportsNoMove()
+	{
+		FirstRunToMenu();
+		string url = TransferTests.ClosedPort();
+		var listener = new System.Net.HttpListener();
+		listener.Prefixes.Add(url + "/");
+		listener.Start();
+		new System.Threading.Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					var c = listener.GetContext();
+					byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"status\":200}");
+					c.Response.OutputStream.Write(body, 0, body.Length);
+					c.Response.Close();
+				}
+			}
+			catch (Exception) { }
+		}) { IsBackground = true }.Start();
+		bool? moved = null;
+		Redirect(url);
+		try { Singleton<PlayerData>.Instance.checkUserStatus(r => moved = r); Run("wait 1"); }
+		finally { Redirect(Server.BaseUrl); listener.Close(); }
+		Assert.False(moved);
 	}
 
 	[Fact]

@@ -52,6 +52,33 @@ public class MarkerTests : AppTest
 		HandlersWithContent();
 	}
 
+	[Fact]
+	public void AFailedMarkerDownloadKeepsTheOldFilesAndIsTriedAgain()
+	{
+		string data = ErrorTests.CopyData(), campaign = Path.Combine(data, "assets", "json", "campaign_data.json");
+		string text = File.ReadAllText(campaign);
+		using (var server = new StubServer(data))
+		{
+			server.Start();
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", server.BaseUrl);
+			try
+			{
+				string device = FirstRunToMenu(), dat = Path.Combine(device, "persistent", "marker", "Main.dat");
+				File.WriteAllText(dat, "kept");
+				File.WriteAllText(campaign, text.Replace("Main.dat\",\n \"marker_data_version\": 1", "Main2.dat\",\n \"marker_data_version\": 2"));
+				Start(device);
+				Run("wait 10");
+				Assert.Equal("kept", File.ReadAllText(dat));
+				HandlersWithContent();
+				File.WriteAllText(campaign, text.Replace("\"marker_data_version\": 1", "\"marker_data_version\": 2"));
+				Start(device);
+				Run("wait 10");
+				Assert.Equal(File.ReadAllText(Path.Combine(Data, "marker", "Main.dat")), File.ReadAllText(dat));
+			}
+			finally { Environment.SetEnvironmentVariable("WWW_REDIRECT", Server.BaseUrl); }
+		}
+	}
+
 	static bool Content(string marker, string content, string view)
 	{
 		return Active("VuforiaRoot/" + marker + "/" + content + "(Clone)") && Active(V + view);
@@ -131,6 +158,16 @@ public class MarkerTests : AppTest
 		Assert.Equal("06_alert_02_newdata-", Commands.Find(V + "SuccessAlertView/BG/text").GetComponent<Image>().sprite.texture.name);
 		Assert.False(Active(V + "BadgeAlertView") || Active("UICamera/Target") || Active(V + "SearchModeView"));
 		Assert.True(Active(T));
+	}
+
+	[Fact]
+	public void ABadgeWithoutAnAlertImageGoesOnToTheIntroAndContent()
+	{
+		StubServer changed = ChangedServer("\"https://kids.shop.example/cn/assets/img/badge_alert_01.png\"", "\"\"");
+		try { FirstRunToMenu(); Run("marker search_01 found", "wait 2"); }
+		finally { Restore(changed); }
+		Assert.False(Active(V + "BadgeAlertView"));
+		Assert.True(Content("search_01", "sagasu", "SearchModeView"));
 	}
 
 	[Fact]

@@ -57,7 +57,7 @@ public class MenuTests : AppTest
 
 		string w = V + "ContentWebView/ReturnNavBar/";
 		var pages = new[] {
-			new[] { "PrivacyPolicyButton", "プライバシーポリシー", "04_setting_08_licenseinformation", "privacypolicy.html", "Privacy policy" },
+			new[] { "PrivacyPolicyButton", "プライバシーポリシー", "04_setting_07_privacypolicy", "privacypolicy.html", "Privacy policy" },
 			new[] { "LisenceButton", "ライセンス情報", "04_setting_08_licenseinformation", "license.html", "License information" },
 			new[] { "FaqButton", "よくあるご質問", "04_setting_05_frequentlyaskedquestions", "qa_google.html", "Frequently asked questions" },
 			new[] { "PlayingInfoButton", "ご利用規約", "04_setting_06_termsofusage", "term_google.html", "Terms of use" },

@@ -21,6 +21,8 @@ public class RulesTests : AppTest
 			Assert.True(data.CheckLatestVersion("2.0"));
 			Assert.False(data.CheckLatestVersion("1.9.5"));
 			Assert.False(data.CheckLatestVersion("1.2"));
+			Environment.SetEnvironmentVariable("ANDROID_VERSION_NAME", "1.10");
+			Assert.True(data.CheckLatestVersion("2.0"));
 			Environment.SetEnvironmentVariable("ANDROID_VERSION_NAME", "none");
 			Assert.False(data.CheckLatestVersion("9.9"));
 		}
@@ -68,6 +70,9 @@ public class RulesTests : AppTest
 		Assert.False(p.Contains("flag"));
 		Assert.True(p.Contains("y"));
 		Assert.False(p.Remove("y").Contains("y"));
+		var e = new QueryString("?a=x%20y%2C1");
+		Assert.Equal("x y,1", e["a"]);
+		Assert.Equal("?a=x+y%2c1", e.ToString().Replace("%2C", "%2c"));
 	}
 
 	[Fact]

@@ -68,6 +68,8 @@ public class StartupTests : AppTest
 			Directory.CreateDirectory(Path.GetDirectoryName(to));
 			File.Copy(f, to);
 		}
+		string app = Path.Combine(data, "assets", "json", "app_data.json");
+		File.WriteAllText(app, File.ReadAllText(app).Replace("\"data_load_img_version\": 1", "\"data_load_img_version\": 0"));
 		string redirect = Environment.GetEnvironmentVariable("WWW_REDIRECT");
 		using (var server = new StubServer(data))
 		{
@@ -98,9 +100,35 @@ public class StartupTests : AppTest
 				Assert.Equal(2, Prefs.GetInt("campaign_id", 0));
 				int shown;
 				Assert.Equal(Singleton<Controller>.Instance.tutoroalImg, Pages(out shown));
+				bool badges = false;
+				Singleton<PlayerData>.Instance.BadgeList.getData((s, d) => badges = s == DataContainer.DATA_STATUS.SUCCESS);
+				Assert.True(badges);
 			}
 			finally { Environment.SetEnvironmentVariable("WWW_REDIRECT", redirect); }
 		}
+	}
+
+	[Fact]
+	public void ANetworkErrorLetsTheCountryAndTheStartBeChosenAgain()
+	{
+		string redirect = Environment.GetEnvironmentVariable("WWW_REDIRECT");
+		Start(NewDevice());
+		Run("wait 5");
+		try
+		{
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", TransferTests.ClosedPort());
+			Run(Choose + "cn", "wait 2");
+			Assert.False(AndroidDevice.IndicatorVisible);
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", redirect);
+			Run(Choose + "cn", "wait 2");
+			Assert.True(Active(V + "CountryConfView"));
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", TransferTests.ClosedPort());
+			Run(Confirm, "wait 2");
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", redirect);
+			Run(Confirm, "wait 10");
+			Assert.True(Active(V + "TutorialPupupView"));
+		}
+		finally { Environment.SetEnvironmentVariable("WWW_REDIRECT", redirect); }
 	}
 
 	[Fact]

@@ -18,6 +18,7 @@ namespace UnityEngine.Events
 			return c;
 		}
 		protected void Call(Action<Delegate> f) { foreach (var d in calls.ToArray()) f(d); }
+		public void RemoveAllListeners() { calls.Clear(); }
 	}
 
 	[Serializable]

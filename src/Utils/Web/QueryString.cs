@@ -59,9 +59,10 @@ namespace Utils.Web
 				// Skips empty segments such as the one in "a=1&&b=2".
 				if ( string.IsNullOrEmpty( nameValueString ) ) continue;
 
-				string[] nameAndValue = nameValueString.Split( '=' );
-				// A segment without '=' is stored with an empty value, e.g. "flag".
-				Add( nameAndValue[ 0 ], ( nameAndValue.Length == 2 ? nameAndValue[ 1 ] : string.Empty ) );
+				string[] nameAndValue = nameValueString.Split( new char[] { '=' }, 2 );
+				// A segment without '=' is stored with an empty value, e.g. "flag". The query is
+				// already URL-encoded, so it is decoded before Add encodes it again.
+				Add( UnityEngine.WWW.UnEscapeURL( nameAndValue[ 0 ] ), ( nameAndValue.Length == 2 ? UnityEngine.WWW.UnEscapeURL( nameAndValue[ 1 ] ) : string.Empty ) );
 			}
 
 			return this;
