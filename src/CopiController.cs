@@ -509,9 +509,8 @@ public class CopiController : MonoBehaviour
         {
             if (Input.touchCount == 1 || Input.GetMouseButtonDown(0) )
             {
-                // Input.touches[0] is read even when only the mouse button was pressed; with no
-                // touch present this indexes an empty array.
-                if (Input.touches[0].phase == TouchPhase.Began)
+                // With no touch present (a mouse click) the button went down this frame.
+                if (Input.touchCount == 0 || Input.touches[0].phase == TouchPhase.Began)
                 {
                     Ray ray = monoCamera.ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit;
@@ -593,7 +592,7 @@ public class CopiController : MonoBehaviour
         EventSystem.current.RaycastAll(pointer, results);
         if (results.Count == 0) {
             if (Input.touchCount == 1 || Input.GetMouseButton(0)) {
-                if (Input.touches[0].phase == TouchPhase.Began) {
+                if (Input.touchCount == 0 ? Input.GetMouseButtonDown(0) : Input.touches[0].phase == TouchPhase.Began) {
 					GoogleAnalyticsV3.getInstance ().LogEvent (new EventHitBuilder ().SetEventCategory ("Tap").SetEventAction ("/draw/marker/tap"));
                     if (handPictObj.activeSelf) {
                         isDialogFlag = true;

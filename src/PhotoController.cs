@@ -222,14 +222,14 @@ public class PhotoController : MonoBehaviour {
 				// Only touches that hit no UI element move or tap the character.
 				if (results.Count == 0 ) {
 					//touch drag
-					if (Input.touches[0].phase != TouchPhase.Began) {
+					if (Input.touchCount == 0 ? !Input.GetMouseButtonDown(0) : Input.touches[0].phase != TouchPhase.Began) {
 						// Drag moves the root on the ground plane: screen X goes to world x,
 						// screen Y to world z.
 						Vector3 pos = gameObject.transform.FindChild(charaObjName).transform.position;
 						pos.x += Input.GetAxis("Mouse X") *photoDragSpeed.x;
 						pos.z += Input.GetAxis("Mouse Y") *photoDragSpeed.y;
 						gameObject.transform.FindChild(charaObjName).transform.position = pos;
-					} else if (Input.touches[0].phase == TouchPhase.Began) {
+					} else {
 				
 						// Range with int bounds excludes the maximum, so this picks touch_01 or
 						// touch_02.

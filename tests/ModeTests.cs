@@ -151,7 +151,10 @@ public class ModeTests : AppTest
 		Assert.True(Active(Root + "photo_01/photo(Clone)/02_CHCA_countdown"));
 		Run("wait 5");
 		Assert.True(InState(P + "/PICT_ch_anim", "04_PICT_ch_idle"));
-		Run("tap 540 960");
+		Input.FeedClick(new Vector2(540, 960));
+		Player.Run(0.1f);
+		Assert.True(InState(P + "/PICT_ch_anim", "04_PICT_ch_touch"));
+		Run("wait 3.5", "tap 540 960");
 		Assert.True(InState(P + "/PICT_ch_anim", "04_PICT_ch_touch"));
 		Run("wait 1", "drag 100 50");
 		Vector3 pos = Commands.Find(P).transform.position;
@@ -294,7 +297,8 @@ public class ModeTests : AppTest
 			const string G = Root + "copi_01/nurie(Clone)/05_COPI_Push_particle_gp";
 			Run("marker copi_01 found", OK, "wait 5");
 			Assert.True(Active(G + "/COPI_petal_particle_in"));
-			for (int i = 0; i < 45; i++) Input.FeedTap(new Vector2(540, 960));
+			Input.FeedClick(new Vector2(540, 960));
+			for (int i = 0; i < 44; i++) Input.FeedTap(new Vector2(540, 960));
 			Player.Run(4f);
 			Transform group = Commands.Find(G).transform;
 			List<Renderer> taps = Enumerable.Range(0, group.childCount).Select(i => group.GetChild(i))
@@ -319,6 +323,10 @@ public class ModeTests : AppTest
 			Player.Run(0.1f);
 			AnimatorStateInfo touch = Get<Animator>(A).GetCurrentAnimatorStateInfo(0);
 			Assert.True(touch.IsName("05_COPI_ch_touch") && touch.normalizedTime < 0.3f);
+			Player.Run(0.5f);
+			Input.FeedClick(new Vector2(540, 960));
+			Player.Run(0.1f);
+			Assert.True(Get<Animator>(A).GetCurrentAnimatorStateInfo(0).normalizedTime < 0.3f);
 		});
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: Input, fed by the host/tests through the extras FeedTap, FeedDrag, FeedKey.
+// Stand-in for Unity's engine: Input, fed by the host/tests through the extras FeedTap, FeedClick, FeedDrag, FeedKey.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		class State { public Touch[] touches = new Touch[0]; public bool held, down; public Vector2 delta; }
+		class State { public Touch[] touches = new Touch[0]; public bool held, down, mouseOnly; public Vector2 delta; }
 		static readonly Queue<State> queue = new Queue<State>();
 		static State cur = new State();
 		static HashSet<KeyCode> keys = new HashSet<KeyCode>(), pendingKeys = new HashSet<KeyCode>();
@@ -27,6 +27,12 @@ namespace UnityEngine
 		{
 			Enqueue(TouchPhase.Began, screenPos, Vector2.zero);
 			Enqueue(TouchPhase.Ended, screenPos, Vector2.zero);
+		}
+		// Extra: mouse button 0 alone, as in the editor or on a desktop: no touch, down in the next frame, up in the frame after.
+		public static void FeedClick(Vector2 screenPos)
+		{
+			FeedTap(screenPos);
+			foreach (State s in queue.Skip(queue.Count - 2)) s.mouseOnly = true;
 		}
 		// Extra: a touch held over a few frames moving by delta from the current pointer position.
 		public static void FeedDrag(Vector2 delta)
@@ -51,6 +57,7 @@ namespace UnityEngine
 		{
 			cur = queue.Count > 0 ? queue.Dequeue() : new State();
 			if (cur.touches.Length > 0) mouse = cur.touches[0].position;
+			if (cur.mouseOnly) cur.touches = new Touch[0];
 			keys = pendingKeys;
 			pendingKeys = new HashSet<KeyCode>();
 		}
