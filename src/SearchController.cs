@@ -185,11 +185,11 @@ public class SearchController : MonoBehaviour
 				if( currentState.normalizedTime > 1f ){
 					
 					// -----------------------------------  カウントダウンを終了して待受処理の開始
-					searchPushedMarkerObject.SetActive(true);
+					searchPushWaitMarkerObject.SetActive(true);
 
-					// The request starts while the pushed-marker animation plays; the result waits
-					// for both.
-					GetChara();
+					// The hand points at the marker until it is pressed; the press starts the
+					// request.
+					searchPushWaitHandObject.SetActive(true);
 
 					// ------------------------------ カウントダウン演出非表示
 					searchCountDownObject.SetActive(false);

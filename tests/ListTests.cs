@@ -70,7 +70,7 @@ public class ListTests : AppTest
 	public void CollectionShowsCaughtCharactersTheirDetailAndTheBanner()
 	{
 		FirstRunToMenu();
-		Run("marker search_01 found", "wait 2", "click " + V + "BadgeAlertView/BG/OKButton", "wait 10", "marker search_01 lost", "wait 5");
+		Run("marker search_01 found", "wait 2", "click " + V + "BadgeAlertView/BG/OKButton", "wait 4", "tap 540 960", "wait 6", "marker search_01 lost", "wait 5");
 		int caught = Server.Characters(PlayerData.Instance.UserId, 1).Single();
 		string s = V + "GetCharaListView/CharListGrid/Scroll/";
 		OpenMenuRow("GetCharaListButton");

@@ -119,9 +119,14 @@ public class ModeTests : AppTest
 		FirstRunToMenu();
 		const string R = V + "SearchModeView/03_CHCA_ch_256_gp/";
 		PlayerData data = PlayerData.Instance;
+		const string S = Root + "search_01/sagasu(Clone)/";
 		Run("marker search_01 found", OK, "wait 1");
-		Assert.True(Active(Root + "search_01/sagasu(Clone)/02_CHCA_countdown"));
-		Run("wait 6");
+		Assert.True(Active(S + "02_CHCA_countdown"));
+		Run("wait 3");
+		Assert.True(Active(S + "02_CHCA_push1_gp") && Active(S + "03_CHCA_hand_pict_gp"));
+		Assert.Empty(Server.Characters(data.UserId, data.CampaignId));
+		Run("tap 540 960", "wait 5");
+		Assert.False(Active(S + "03_CHCA_hand_pict_gp"));
 		int index = Server.Characters(data.UserId, data.CampaignId).Single();
 		Assert.Equal(string.Format("chara_l_{0:00}", index), Texture(R + "03_CHCA_ch_256/Ch"));
 		Assert.Equal(string.Format("name_{0:00}", index), Texture(R + "03_catch_CH_name"));
@@ -134,7 +139,7 @@ public class ModeTests : AppTest
 		Assert.True(Active(V + "SearchModeView/DialogPopup"));
 		Assert.False(Active(R));
 		Server.SetLocked(data.UserId, true);
-		Run("wait 8");
+		Run("wait 6", "tap 540 960", "wait 3");
 		Server.SetLocked(data.UserId, false);
 		Assert.False(Controller.Instance.isLockTracking);
 		Assert.True(Active(V + "SuccessAlertView"));
@@ -257,9 +262,9 @@ public class ModeTests : AppTest
 	public void SearchWithoutConnectionFreesTheTrackingLock()
 	{
 		FirstRunToMenu();
-		Run("marker search_01 found", OK, "wait 2");
+		Run("marker search_01 found", OK, "wait 4");
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:1");
-		try { Run("wait 3"); }
+		try { Run("tap 540 960", "wait 2"); }
 		finally { Environment.SetEnvironmentVariable("WWW_REDIRECT", Server.BaseUrl); }
 		Assert.False(Controller.Instance.isLockTracking);
 		Assert.True(Active(V + "ErrorAlertView"));
@@ -275,7 +280,7 @@ public class ModeTests : AppTest
 		{
 			FirstRunToMenu();
 			Edit(campaign, "\"character_max_num\": 1", "\"character_max_num\": 1000");
-			Run("marker search_01 found", OK, "wait 6");
+			Run("marker search_01 found", OK, "wait 4", "tap 540 960", "wait 5");
 			Assert.Equal("chara_l_01", Texture(V + "SearchModeView/03_CHCA_ch_256_gp/03_CHCA_ch_256/Ch"));
 			Assert.Equal("name_01", Texture(V + "SearchModeView/03_CHCA_ch_256_gp/03_catch_CH_name"));
 		});
