@@ -32,7 +32,7 @@ public class BaseTrackableEventHandler : MonoBehaviour, Vuforia.ITrackableEventH
         }
     }
 		
-	void onEnable() {
+	void OnEnable() {
 		if (mainController == null) {
 			mainController = Singleton<Controller>.Instance;
 		}

@@ -318,9 +318,9 @@ public class CopiController : MonoBehaviour
                 // An empty UI raycast means the touch did not land on a UI element, so only taps
                 // on the scene reach the character.
                 if (results.Count == 0) {
-                    // GetMouseButton is true on every held frame, so a held touch fires the
-                    // trigger and the analytics event repeatedly.
-                    if (Input.touchCount == 1 || Input.GetMouseButton(0)) {
+                    // Only the frame a touch or the mouse button goes down counts, so a held
+                    // touch fires the trigger and the analytics event once.
+                    if (Input.touchCount == 1 ? Input.touches[0].phase == TouchPhase.Began : Input.GetMouseButtonDown(0)) {
 						GoogleAnalyticsV3.getInstance ().LogEvent (new EventHitBuilder ().SetEventCategory ("Tap").SetEventAction ("/draw/marker/tap"));
                         if (handPictObj.activeSelf) {
                             isDialogFlag = true;

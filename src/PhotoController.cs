@@ -263,7 +263,7 @@ public class PhotoController : MonoBehaviour {
 					}
 					
 					if (!isDialogFlag && !handPictObj.activeSelf && ani_info.IsName("04_PICT_ch_idle")) {
-						handPictObj.SetActive(false);
+						handPictObj.SetActive(true);
 					}
 				}
 			}

@@ -306,7 +306,7 @@ public class SearchController : MonoBehaviour
 			else {
 				var data = Json.Deserialize (result) as Dictionary<string, object>;
 				// MiniJSON gives integers as long, so they are unboxed as long before narrowing.
-				int code = (int)(long)data["status"];
+				int code = data != null ? (int)(long)data["status"] : 0;
 				if (code == 200){
 					if(data != null)
 					{
