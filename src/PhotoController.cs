@@ -208,6 +208,7 @@ public class PhotoController : MonoBehaviour {
 						isPose = false;
 						handPictObj.SetActive(false);
 						photoView.GetComponent<CameraViewController>().ShowDialog(false);
+						break;
 					}
 				}
 			}
@@ -373,6 +374,7 @@ public class PhotoController : MonoBehaviour {
 		charaObj.SetActive(false);
 		
 		markerWaitObj.SetActive(false);
+		markerBorderObj.SetActive(false);
 		handPictObj.SetActive(false);
 		bombParticlObj.SetActive(false);
 		exprobeObj.SetActive(false);
