@@ -46,6 +46,19 @@ public abstract class AppTest
 		return root;
 	}
 
+	/// <summary>A copy of the server's data folder.</summary>
+	protected static string CopyData()
+	{
+		string dir = NewDevice();
+		foreach (string f in Directory.GetFiles(ListTests.Data, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(dir, Path.GetRelativePath(ListTests.Data, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		return dir;
+	}
+
 	/// <summary>Starts the app on a device, as `dotnet run --project host` does.</summary>
 	protected static void Start(string device)
 	{

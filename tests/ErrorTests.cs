@@ -17,19 +17,6 @@ public class ErrorTests : AppTest
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", url);
 	}
 
-	/// <summary>A copy of the server's data folder.</summary>
-	internal static string CopyData()
-	{
-		string dir = NewDevice();
-		foreach (string f in Directory.GetFiles(ListTests.Data, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(dir, Path.GetRelativePath(ListTests.Data, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		return dir;
-	}
-
 	static Dictionary<string, string> Post(StubServer server, string api, string form)
 	{
 		using (var http = new HttpClient())

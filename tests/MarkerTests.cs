@@ -55,7 +55,7 @@ public class MarkerTests : AppTest
 	[Fact]
 	public void AFailedMarkerDownloadKeepsTheOldFilesAndIsTriedAgain()
 	{
-		string data = ErrorTests.CopyData(), campaign = Path.Combine(data, "assets", "json", "campaign_data.json");
+		string data = CopyData(), campaign = Path.Combine(data, "assets", "json", "campaign_data.json");
 		string text = File.ReadAllText(campaign);
 		using (var server = new StubServer(data))
 		{
@@ -124,13 +124,7 @@ public class MarkerTests : AppTest
 	/// <summary>A second server on a copy of the data with campaign_data.json edited.</summary>
 	static StubServer ChangedServer(string from, string to)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(dir, "assets", Path.GetRelativePath(Data, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
+		string dir = CopyData();
 		string json = Path.Combine(dir, "assets", "json", "campaign_data.json");
 		string text = File.ReadAllText(json);
 		Assert.Contains(from, text);

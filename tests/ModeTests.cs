@@ -63,14 +63,7 @@ public class ModeTests : AppTest
 	/// <summary>Runs body against a server on a changed copy of the data folder.</summary>
 	static void WithData(Action<string> change, Action body)
 	{
-		string dir = NewDevice();
-		string data = Path.Combine(Path.GetDirectoryName(typeof(StubServer).Assembly.Location), "data");
-		foreach (string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(dir, Path.GetRelativePath(data, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string dir = CopyData();
 		change(Path.Combine(dir, "assets"));
 		using (StubServer server = new StubServer(dir))
 		{

@@ -61,13 +61,7 @@ public class StartupTests : AppTest
 	[Fact]
 	public void StartUpRoutesFirstRunSameAndNewCampaign()
 	{
-		string data = Path.Combine(NewDevice(), "data");
-		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
-		{
-			string to = data + f.Substring(Path.Combine(AppContext.BaseDirectory, "data").Length);
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		string data = CopyData();
 		string app = Path.Combine(data, "assets", "json", "app_data.json");
 		File.WriteAllText(app, File.ReadAllText(app).Replace("\"data_load_img_version\": 1", "\"data_load_img_version\": 0"));
 		string redirect = Environment.GetEnvironmentVariable("WWW_REDIRECT");
