@@ -25,9 +25,9 @@ public class VuforiaMarkerManager : MonoBehaviour
 
 	public bool isLoadEnd;
 
-	private static VuforiaMarkerManager.DownloadCompleteCallback di;
+	private static VuforiaMarkerManager.DownloadCompleteCallback onDatDownloaded;
 
-	private static VuforiaMarkerManager.DownloadCompleteCallback dj;
+	private static VuforiaMarkerManager.DownloadCompleteCallback onXmlDownloaded;
 
 	private void OnEnable()
 	{
@@ -44,20 +44,19 @@ public class VuforiaMarkerManager : MonoBehaviour
 		this.isLoadEnd = false;
 		VuforiaMarkerManager.isDatLoad = false;
 		VuforiaMarkerManager.isXmlLoad = false;
-		string str = Singleton<PlayerData>.Instance.getCampainData("marker_data_url") as string;
-		int num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_data_version");
+		string url = Singleton<PlayerData>.Instance.getCampainData("marker_data_url") as string;
+		int version = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_data_version");
 		// A download happens when the stored version is lower than the campaign's or the file is
 		// missing. A version of 3 against a stored 2 downloads again; 3 against 3 reuses the file
 		// on disk.
-		if (PlayerPrefs.GetInt("markerDataVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.dat"))
+		if (PlayerPrefs.GetInt("markerDataVersion", 0) < version || !File.Exists(Application.persistentDataPath + "/marker/Main.dat"))
 		{
-			string str1 = str;
 			// The callbacks are cached in static fields and built once, so every instance shares
 			// the same write target. A failed download hands on null: the file and its stored
 			// version stay as they were, so the next run downloads again.
-			if (VuforiaMarkerManager.di == null)
+			if (VuforiaMarkerManager.onDatDownloaded == null)
 			{
-				VuforiaMarkerManager.di = (byte[] data) => {
+				VuforiaMarkerManager.onDatDownloaded = (byte[] data) => {
 					Debug.Log("marker finished");
 					if (data != null)
 					{
@@ -67,21 +66,20 @@ public class VuforiaMarkerManager : MonoBehaviour
 					isDatLoad = true;
 				};
 			}
-			base.StartCoroutine(this.DownloadMarkerData(str1, VuforiaMarkerManager.di));
+			base.StartCoroutine(this.DownloadMarkerData(url, VuforiaMarkerManager.onDatDownloaded));
 		}
 		else
 		{
 			UnityEngine.Debug.Log("already dat downloading");
 			VuforiaMarkerManager.isDatLoad = true;
 		}
-		str = Singleton<PlayerData>.Instance.getCampainData("marker_xml_url") as string;
-		num = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_xml_version");
-		if (PlayerPrefs.GetInt("markerXmlVersion", 0) < num || !File.Exists(Application.persistentDataPath + "/marker/Main.xml"))
+		url = Singleton<PlayerData>.Instance.getCampainData("marker_xml_url") as string;
+		version = (int)(long)Singleton<PlayerData>.Instance.getCampainData("marker_xml_version");
+		if (PlayerPrefs.GetInt("markerXmlVersion", 0) < version || !File.Exists(Application.persistentDataPath + "/marker/Main.xml"))
 		{
-			string str2 = str;
-			if (VuforiaMarkerManager.dj == null)
+			if (VuforiaMarkerManager.onXmlDownloaded == null)
 			{
-				VuforiaMarkerManager.dj = (byte[] data) => {
+				VuforiaMarkerManager.onXmlDownloaded = (byte[] data) => {
 					Debug.Log("xml finished");
 					if (data != null)
 					{
@@ -91,7 +89,7 @@ public class VuforiaMarkerManager : MonoBehaviour
 					isXmlLoad = true;
 				};
 			}
-			base.StartCoroutine(this.DownloadMarkerData(str2, VuforiaMarkerManager.dj));
+			base.StartCoroutine(this.DownloadMarkerData(url, VuforiaMarkerManager.onXmlDownloaded));
 		}
 		else
 		{
@@ -112,8 +110,7 @@ public class VuforiaMarkerManager : MonoBehaviour
 			if (www.responseHeaders.ContainsKey("STATUS"))
 			{
 				string status = www.responseHeaders["STATUS"];
-				char[] chrArray = new char[] { ' ' };
-				string[] arr = status.Split(chrArray);
+				string[] arr = status.Split(' ');
 				int.TryParse(arr[1], out code);
 			}
 			if (!string.IsNullOrEmpty(www.error))
@@ -171,11 +168,11 @@ public class VuforiaMarkerManager : MonoBehaviour
 			}
 			Debug.Log(string.Concat(trackableBehaviour.TrackableName, " is loading"));
 			GameObject gameObject = trackableBehaviour.gameObject;
-			string str = trackableBehaviour.TrackableName;
+			string trackableName = trackableBehaviour.TrackableName;
 			// The GameObject is renamed to the trackable name, which also selects the handler
 			// below.
-			gameObject.name = str;
-			this.SetComponentTrackableEventHandler(str, ref gameObject);
+			gameObject.name = trackableName;
+			this.SetComponentTrackableEventHandler(trackableName, ref gameObject);
 			gameObject.transform.SetParent(this.vuforiaRoot.transform);
 			trackableBehaviour.gameObject.active = true;
 		}
@@ -196,11 +193,11 @@ public class VuforiaMarkerManager : MonoBehaviour
 		}
 		else if (name.IndexOf("photo") != -1)
 		{
-			if (Singleton<PlayerData>.Instance.photoType == 0)
+			if (Singleton<PlayerData>.Instance.photoType == (int)PlayerData.PHOTO_TYPE.MODEL_3D)
 			{
 				go.AddComponent<PhotoTrackableEventHandler>();
 			}
-			else if (Singleton<PlayerData>.Instance.photoType == 1)
+			else if (Singleton<PlayerData>.Instance.photoType == (int)PlayerData.PHOTO_TYPE.MOVIE)
 			{
 				go.AddComponent<MovieTrackableEventHandler>();
 			}
@@ -218,24 +215,24 @@ public class VuforiaMarkerManager : MonoBehaviour
 		IEnumerable<DataSet> activeDataSets = objectTracker.GetActiveDataSets();
 		// Active datasets are copied to a list first, because deactivating while enumerating the
 		// live collection would change it.
-		List<DataSet> dataSets1 = new List<DataSet>();
-		dataSets1.AddRange(activeDataSets);
-		foreach (DataSet dataSet in dataSets1)
+		List<DataSet> activeDataSetList = new List<DataSet>();
+		activeDataSetList.AddRange(activeDataSets);
+		foreach (DataSet dataSet in activeDataSetList)
 		{
 			UnityEngine.Debug.Log(string.Concat("DeactivatedDataSetName: ", dataSet.Path));
 			objectTracker.DeactivateDataSet(dataSet);
 		}
 		// The tracker is stopped while datasets are switched and restarted after activation.
 		objectTracker.Stop();
-		foreach (DataSet dataSet1 in dataSets)
+		foreach (DataSet dataSet in dataSets)
 		{
-			if (!dataSet1.Path.Contains(datasetPath))
+			if (!dataSet.Path.Contains(datasetPath))
 			{
 				continue;
 			}
-			UnityEngine.Debug.Log(string.Concat("ActivatedDataSetName: ", dataSet1.ToString()));
-			objectTracker.ActivateDataSet(dataSet1);
-			this.AttachContentToTrackables(dataSet1);
+			UnityEngine.Debug.Log(string.Concat("ActivatedDataSetName: ", dataSet.ToString()));
+			objectTracker.ActivateDataSet(dataSet);
+			this.AttachContentToTrackables(dataSet);
 		}
 		objectTracker.Start();
 	}
