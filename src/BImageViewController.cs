@@ -38,10 +38,6 @@ public class BImageViewController : MonoBehaviour
 
 	protected float speed = 0.2f;
 
-	public BImageViewController()
-	{
-	}
-
 	private void Start()
 	{
 	}
@@ -67,9 +63,8 @@ public class BImageViewController : MonoBehaviour
 		this.flashPanel.SetActive(false);
 		this.fadeColor.a = 0f;
 		this.flashPanel.GetComponent<Image>().color = this.fadeColor;
-		ScreenCamera instance = Singleton<ScreenCamera>.Instance;
-		instance.objname = instance.name;
-		this.screenCamera = instance;
+		this.screenCamera = Singleton<ScreenCamera>.Instance;
+		this.screenCamera.objname = this.screenCamera.name;
 	}
 
 	protected virtual void Update()

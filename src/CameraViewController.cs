@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,17 +7,13 @@ public class CameraViewController : BImageViewController
 
 	public PhotoController controller;
 
-	public CameraViewController()
-	{
-	}
-
 	protected override void Update()
 	{
 		// Each frame changes alpha by speed times cnt. With speed 0.2, the fade rises 0, 0.2 …
 		// 1.2, then falls back past 0, about 14 frames in all.
 		if (this.screenCamera.isTakeScreenShot || !this.isFinishedFadeInOut)
 		{
-			this.fadeColor.a = this.speed * (float)this.cnt;
+			this.fadeColor.a = this.speed * this.cnt;
 			this.flashPanel.GetComponent<Image>().color = this.fadeColor;
 			UnityEngine.Debug.Log(string.Concat(new object[] { "isFadeIn=", this.isFadeIn, ",fadeColor.a =", this.fadeColor.a }));
 			if (!this.isFadeIn)
@@ -44,7 +39,7 @@ public class CameraViewController : BImageViewController
 		// pending; isPose is cleared so it fires once.
 		if (this.controller.isTakeScreenShot == this.isPose && this.isPose)
 		{
-			this.screenCamera.StartCoroutine(this.screenCamera.TakeScreenCapture(new Action(this.StartCapture), new Action(this.RestoreCapture), 0));
+			this.screenCamera.StartCoroutine(this.screenCamera.TakeScreenCapture(this.StartCapture, this.RestoreCapture, 0));
 			this.isPose = false;
 		}
 		// The album popup hides after 180 frames, about 3 s at 60 fps, or as soon as the frame
@@ -79,7 +74,7 @@ public class CameraViewController : BImageViewController
 				{
 					this.adoSource.Play();
 				}
-				this.screenCamera.StartCoroutine(this.screenCamera.TakeScreenCapture(new Action(this.StartCapture), new Action(this.RestoreCapture), 0));
+				this.screenCamera.StartCoroutine(this.screenCamera.TakeScreenCapture(this.StartCapture, this.RestoreCapture, 0));
 			}
 		}
 	}

@@ -52,7 +52,7 @@ public class CharaDetailPopupController : MonoBehaviour
 		// A true result means a new campaign bundle exists; an alert is shown and nothing loads.
 		Singleton<PlayerData>.Instance.checkAssetBundle(delegate(bool result) {
 			if(result) {
-				Singleton<Controller>.Instance.showSuccessAlert(new ErrorAlertView.Callback(Singleton<ApiManager>.Instance.RetryRequest), null, ErrorAlertView.ERROR_ALERT_CODE.NEW_CAMPAIGN );
+				Singleton<Controller>.Instance.showSuccessAlert(Singleton<ApiManager>.Instance.RetryRequest, null, ErrorAlertView.ERROR_ALERT_CODE.NEW_CAMPAIGN );
 				return;
 			}
 			charaIndex = index;

@@ -22,10 +22,6 @@ public class ContryConfViewController : MonoBehaviour
 
 	public TutorialPupupViewController t;
 
-	public ContryConfViewController()
-	{
-	}
-
 	private IEnumerator Loading()
 	{
         UnityEngine.Debug.Log("Loading: ");
@@ -47,8 +43,7 @@ public class ContryConfViewController : MonoBehaviour
 
 	private void appStart(PlayerData.START_RESULT_CODE code)
 	{
-		PlayerData.START_RESULT_CODE startRESULTCODE = code;
-		switch (startRESULTCODE)
+		switch (code)
 		{
 			case PlayerData.START_RESULT_CODE.SUCCESS:
 			{
@@ -80,7 +75,7 @@ public class ContryConfViewController : MonoBehaviour
 			}
 			case PlayerData.START_RESULT_CODE.ERROR_APP_VERUP:
 			{
-				Singleton<Controller>.Instance.showSuccessAlert(new ErrorAlertView.Callback(this.OpenStoreUrl), null, ErrorAlertView.ERROR_ALERT_CODE.NEW_APP);
+				Singleton<Controller>.Instance.showSuccessAlert(this.OpenStoreUrl, null, ErrorAlertView.ERROR_ALERT_CODE.NEW_APP);
 				break;
 			}
 		}
@@ -95,7 +90,7 @@ public class ContryConfViewController : MonoBehaviour
 	private IEnumerator Load()
 	{
 		// appStart calls back into appStart above, so the result decides the next step.
-		base.StartCoroutine(Singleton<PlayerData>.Instance.appStart(new PlayerData.onStartReady(this.appStart)));
+		base.StartCoroutine(Singleton<PlayerData>.Instance.appStart(this.appStart));
 		yield return new WaitForSeconds(0f);
 	}
 
@@ -151,7 +146,7 @@ public class ContryConfViewController : MonoBehaviour
 	/// <summary>
 	/// Back returns to country selection instead of closing the app.
 	/// </summary>
-	public new void cancel()
+	public void cancel()
 	{
 		this.TopViewList.transform.FindChild("CountrySelectView").gameObject.SetActive(true);
 		UnityEngine.Debug.Log(string.Concat("nextView: ", this.isDataLoadMove));

@@ -26,10 +26,6 @@ public class ContrySelectViewConroller : MonoBehaviour
 	[SerializeField]
 	private GameObject dropDown;
 
-	public ContrySelectViewConroller()
-	{
-	}
-
 	private void OnEnable()
 	{
 		this.loadFlag = false;
@@ -95,17 +91,17 @@ public class ContrySelectViewConroller : MonoBehaviour
 		// The short delay lets the indicator show before the requests start.
 		yield return new WaitForSeconds(0.5f);
 		Singleton<ApiManager>.Instance.Refresh();
-		Singleton<PlayerData>.Instance.getCountryData(new PlayerData.notify((PlayerData.RESULT_CODE result) => {
+		Singleton<PlayerData>.Instance.getCountryData((PlayerData.RESULT_CODE result) => {
 			if (result == PlayerData.RESULT_CODE.SUCCESS)
 			{
-				base.StartCoroutine(Singleton<Controller>.Instance.DownloadLangAssetBundle(new Controller.LangCallback(() => this.isDone = true)));
+				base.StartCoroutine(Singleton<Controller>.Instance.DownloadLangAssetBundle(() => this.isDone = true));
 			}
 			else
 			{
 				base.StartCoroutine(IndicatorManager.StopIndicator());
 				this.isClick = false;
 			}
-		}), PlayerPrefs.GetString("domain"));
+		}, PlayerPrefs.GetString("domain"));
 		yield return new WaitForSeconds(0f);
 	}
 

@@ -101,7 +101,7 @@ public class LoadViewController : MonoBehaviour
         }
         else if (this.currentCount != count)
         {
-            float per = ((float)count / (float)maxCount);
+            float per = ((float)count / maxCount);
 
             Debug.Log("per" + per);
             this.persec.text = string.Format("{0}%", (int)(per * 100));

@@ -182,7 +182,7 @@ public class ScreenCamera : Singleton<ScreenCamera>
         // if the folder already exists.
         if (!File.Exists(local_path))
         {
-            DirectoryInfo di = Directory.CreateDirectory(local_path);
+            Directory.CreateDirectory(local_path);
         }
 
         Debug.Log("path check after");

@@ -78,12 +78,12 @@ public class SearchController : MonoBehaviour
 		
 		
 		tempObj = visibleObjects.transform.FindChild("03_CHCA_ch_256_gp").gameObject;
-		((RectTransform)tempObj.GetComponent<RectTransform>()).SetParent(((RectTransform)this._searchView.GetComponent<RectTransform>()).transform);
+		tempObj.GetComponent<RectTransform>().SetParent(this._searchView.GetComponent<RectTransform>().transform);
 		
 
 		tempObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(0,0);
-		((RectTransform)tempObj.GetComponent<RectTransform>()).localPosition = new Vector3(0,0,0);
-		((RectTransform)tempObj.GetComponent<RectTransform>()).localScale = new Vector3(1f,1f,1f);
+		tempObj.GetComponent<RectTransform>().localPosition = new Vector3(0,0,0);
+		tempObj.GetComponent<RectTransform>().localScale = new Vector3(1f,1f,1f);
 		tempObj.GetComponent<RectTransform>().sizeDelta = new Vector2(0,0);
 		// Drawn first, so the result sits behind the other children of searchView.
 		tempObj.transform.SetAsFirstSibling();

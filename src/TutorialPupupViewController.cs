@@ -48,7 +48,7 @@ public class TutorialPupupViewController : MonoBehaviour {
 		if (!PreviewLabs.PlayerPrefs.HasKey("first"))
 		{
 			for(int i=0;i<tutoroalImg.Count;i++){
-				GameObject ePage = (GameObject)Instantiate(pageView) as GameObject;
+				GameObject ePage = Instantiate(pageView) as GameObject;
 				ePage.transform.SetParent(pageList);
 				ePage.GetComponent<Animator>().runtimeAnimatorController = (i == 0 ? inAnim : nextAnim);
 				
@@ -70,7 +70,7 @@ public class TutorialPupupViewController : MonoBehaviour {
 
 				if(System.IO.File.Exists(TutorialPath)){
 
-					GameObject ePage = (GameObject)Instantiate(pageView) as GameObject;
+					GameObject ePage = Instantiate(pageView) as GameObject;
 					ePage.transform.SetParent(pageList);
 					ePage.GetComponent<Animator>().runtimeAnimatorController = (i == 0 ? inAnim : nextAnim);
 

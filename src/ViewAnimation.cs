@@ -85,7 +85,7 @@ public class ViewAnimation : MonoBehaviour
         if (anim == null) return;
 
         if (pauseStatus == true) {
-            animNameHash = (int)anim.GetCurrentAnimatorStateInfo(0).nameHash;
+            animNameHash = anim.GetCurrentAnimatorStateInfo(0).nameHash;
         } else {
             anim.ResetTrigger("Hide");
             anim.ResetTrigger("Open");
