@@ -46,9 +46,9 @@ public class BadgeAlertView : MonoBehaviour
 		byte[] data = File.ReadAllBytes(path);
 		// A 0×0 texture is a placeholder; LoadImage resizes it to the PNG or JPG data.
 		// ReadAllBytes throws if the file is missing.
-		Texture2D tex_copi = new Texture2D(0, 0, TextureFormat.ARGB32, false);
-		tex_copi.LoadImage(data);
-		badgeImage.sprite = Sprite.Create(tex_copi, new Rect(0f, 0f, tex_copi.width, tex_copi.height), Vector2.zero);
+		Texture2D badgeTexture = new Texture2D(0, 0, TextureFormat.ARGB32, false);
+		badgeTexture.LoadImage(data);
+		badgeImage.sprite = Sprite.Create(badgeTexture, new Rect(0f, 0f, badgeTexture.width, badgeTexture.height), Vector2.zero);
 	}
 
 	public void hideBadgeAlertView()

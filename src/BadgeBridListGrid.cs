@@ -16,10 +16,10 @@ public class BadgeBridListGrid : ScrollController {
 				Dictionary<int,string> dictionary = new Dictionary< int,string>();
 				if (dict != null) {
 					Debug.Log(dict.Keys.ToString());
-					var botenResults = dict["batch_list"] as List<object>;
-					if (botenResults != null) {
-						Debug.Log(botenResults.ToString());
-						foreach(Dictionary<string,object> result in botenResults){
+					var batchList = dict["batch_list"] as List<object>;
+					if (batchList != null) {
+						Debug.Log(batchList.ToString());
+						foreach(Dictionary<string,object> result in batchList){
 							// Duplicate campaign_id values make Add throw and stop the whole list.
 							dictionary.Add (int.Parse (result["campaign_id"].ToString ()), result["batch_img_url"].ToString ());
 						}
@@ -31,7 +31,7 @@ public class BadgeBridListGrid : ScrollController {
 					var obj = Instantiate (prefab) as RectTransform;
 					obj.SetParent (this.transform, false);
 
-					var position = obj.GetComponentInChildren<Image> ();
+					var image = obj.GetComponentInChildren<Image> ();
 
 					string path = PlayerData.getBadgePath (key);
 						// Reads the badge image from local storage; a missing file throws and no
@@ -39,7 +39,7 @@ public class BadgeBridListGrid : ScrollController {
 						byte[] fileData = System.IO.File.ReadAllBytes (path);
 						Texture2D texture = new Texture2D (0, 0, TextureFormat.ARGB32, false);
 						texture.LoadImage (fileData);
-						position.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), Vector2.zero);
+						image.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), Vector2.zero);
 
 					itemList.Add (obj);
 				}

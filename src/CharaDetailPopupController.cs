@@ -60,14 +60,14 @@ public class CharaDetailPopupController : MonoBehaviour
 			// "chara_l_07".
 			if (charaIndex != 0) {
 				GoogleAnalyticsV3.getInstance().LogScreen("/character/detail/" + charaIndex);
-			Texture2D tex_copi = Singleton<Controller>.Instance.getResourceBundle().Load("chara_l_" + string.Format("{0:00}", charaIndex)) as Texture2D;
+			Texture2D texture = Singleton<Controller>.Instance.getResourceBundle().Load("chara_l_" + string.Format("{0:00}", charaIndex)) as Texture2D;
 					
-				charaImage.sprite = Sprite.Create(tex_copi, new Rect(0f, 0f, tex_copi.width, tex_copi.height), Vector2.zero);
+				charaImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
 
-				tex_copi = Singleton<Controller>.Instance.getResourceBundle().Load("name_detail_" + string.Format("{0:00}", charaIndex)) as Texture2D;
-				charaNameImage.sprite = Sprite.Create(tex_copi, new Rect(0f, 0f, tex_copi.width, tex_copi.height), Vector2.zero);
+				texture = Singleton<Controller>.Instance.getResourceBundle().Load("name_detail_" + string.Format("{0:00}", charaIndex)) as Texture2D;
+				charaNameImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
 
-				tex_copi = Singleton<Controller>.Instance.getResourceBundle().Load("text" + string.Format("{0:00}", charaIndex)) as Texture2D;
+				texture = Singleton<Controller>.Instance.getResourceBundle().Load("text" + string.Format("{0:00}", charaIndex)) as Texture2D;
 
 				GameObject TextObj = null;
 				Image charaTextImage = null;
@@ -84,7 +84,7 @@ public class CharaDetailPopupController : MonoBehaviour
 					TextObj = charaDetailImage.transform.FindChild("CharaTextImg").gameObject;
 					charaTextImage = TextObj.GetComponent<Image>();
 				}
-				charaTextImage.sprite = Sprite.Create(tex_copi, new Rect(0f, 0f, tex_copi.width, tex_copi.height), Vector2.zero);
+				charaTextImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
 				charaDetailImage.GetComponent<ScrollRect>().content = charaTextImage.rectTransform;
 
 				charaTextImage.rectTransform.localScale = new Vector3(1f, 1f, 1f);
@@ -93,7 +93,7 @@ public class CharaDetailPopupController : MonoBehaviour
 				charaTextImage.rectTransform.pivot = new Vector2(charaTextImage.rectTransform.pivot.x, 1f);
 				// The height keeps the texture's aspect at the panel width. For a 400×1200 texture
 				// in a 300-wide panel, the size is 300×900.
-				charaTextImage.rectTransform.sizeDelta = new Vector2(charaDetailImage.GetComponent<RectTransform>().rect.width, tex_copi.height * (charaDetailImage.GetComponent<RectTransform>().rect.width / tex_copi.width));
+				charaTextImage.rectTransform.sizeDelta = new Vector2(charaDetailImage.GetComponent<RectTransform>().rect.width, texture.height * (charaDetailImage.GetComponent<RectTransform>().rect.width / texture.width));
 			}
 		});
 	}

@@ -20,19 +20,19 @@ public class GetCharListGrid : ScrollController
 			}else{
 				DataContainer.callback callback = (status, dict) => {
 
-					List<int> badgeList = new List<int>();
+					List<int> caughtIndexes = new List<int>();
 					if (dict != null) {
 						Debug.Log(dict.Keys.ToString());
-						var botenResults = dict["character_list"] as List<object>;
-						if (botenResults != null) {
-							Debug.Log(botenResults.ToString());
-							foreach(Dictionary<string,object> item in botenResults){
+						var charaList = dict["character_list"] as List<object>;
+						if (charaList != null) {
+							Debug.Log(charaList.ToString());
+							foreach(Dictionary<string,object> item in charaList){
 								int id = int.Parse(item["character_index"].ToString());
 								// Ids of zero or below count as character 1.
 								if(id <= 0){
 									id = 1;
 								}
-								badgeList.Add(id);
+								caughtIndexes.Add(id);
 							}
 						}
 
@@ -49,7 +49,7 @@ public class GetCharListGrid : ScrollController
 					for (int i = 1; i <= charaMax; i++) {
 
 						bool existFlag = false;
-						if (badgeList.Contains (i)) {
+						if (caughtIndexes.Contains (i)) {
 							existFlag = true;
 						}
 
@@ -64,9 +64,9 @@ public class GetCharListGrid : ScrollController
 						var obj = Instantiate (prefab) as RectTransform;
 						obj.SetParent (this.transform, false);
 
-						var position = obj.GetComponentInChildren<Image> ();
+						var image = obj.GetComponentInChildren<Image> ();
 
-						position.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), Vector2.zero);
+						image.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), Vector2.zero);
 						// Only unlocked characters get a button that opens the detail popup.
 						if (existFlag) {
 							obj.gameObject.AddComponent<CharaButton> ();

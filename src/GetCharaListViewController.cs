@@ -32,9 +32,9 @@ public class GetCharaListViewController : MonoBehaviour
         t = 0;
         isOpen = false;
 
-        Texture2D tmp = Singleton<Controller>.Instance.getResourceBundle().Load("copyright") as Texture2D;
+        Texture2D copyrightTexture = Singleton<Controller>.Instance.getResourceBundle().Load("copyright") as Texture2D;
 
-        copyright.GetComponent<Image>().sprite = Sprite.Create( tmp, new Rect (0, 0, tmp.width, tmp.height), Vector2.zero);
+        copyright.GetComponent<Image>().sprite = Sprite.Create( copyrightTexture, new Rect (0, 0, copyrightTexture.width, copyrightTexture.height), Vector2.zero);
         
 
         // No banner when the campaign has no image URL or it is empty.

@@ -43,10 +43,10 @@ public class LangPatch {
     public string targetFolder;//検索対象のオブジェクトのパス（オブジェクト名含む）
     public string targetObj;//補助として検索ワードを追加する
 
-    public LangData(string a, string b, string c){
-      replacePNGName = a;//差し替え対象png
-      targetFolder = b;//検索対象のオブジェクトのパス（オブジェクト名含む）
-      targetObj = c;//補助として検索ワードを追加する
+    public LangData(string replacePNGName, string targetFolder, string targetObj){
+      this.replacePNGName = replacePNGName;//差し替え対象png
+      this.targetFolder = targetFolder;//検索対象のオブジェクトのパス（オブジェクト名含む）
+      this.targetObj = targetObj;//補助として検索ワードを追加する
     }
   }
 

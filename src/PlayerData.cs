@@ -614,18 +614,18 @@ public class PlayerData : Singleton<PlayerData> {
 		// here writes the stored id.
 		if (campaignId != PreviewLabs.PlayerPrefs.GetInt(CAMPAIGN_ID, 0))
 		{
-			updataLoadData(resultCode1 =>
+			updataLoadData(loadImgResult =>
 			{
 				// This list loads whatever the loading image step reports, but the badge list
 				// waits for the character list to succeed and the banner waits for the badge list.
-				updateCharList(resultCode3 =>
+				updateCharList(charListResult =>
 				{
-					if (resultCode3 == RESULT_CODE.SUCCESS)
+					if (charListResult == RESULT_CODE.SUCCESS)
 					{
-						updateBadgeList(resultCode4 =>
+						updateBadgeList(badgeListResult =>
 						{
 							//バナー画像DL
-							if (resultCode4 == RESULT_CODE.SUCCESS)
+							if (badgeListResult == RESULT_CODE.SUCCESS)
 							{
 								StartCoroutine(downloadBunnerImage());
 						}
@@ -636,14 +636,14 @@ public class PlayerData : Singleton<PlayerData> {
 		}
 		else
 		{
-						updateCharList(resultCode3 =>
+						updateCharList(charListResult =>
 						{
-								if (resultCode3 == RESULT_CODE.SUCCESS)
+								if (charListResult == RESULT_CODE.SUCCESS)
 								{
-										updateBadgeList(resultCode4 =>
+										updateBadgeList(badgeListResult =>
 										{
 												//バナー画像DL
-												if (resultCode4 == RESULT_CODE.SUCCESS)
+												if (badgeListResult == RESULT_CODE.SUCCESS)
 												{
 														StartCoroutine(downloadBunnerImage());
 												}
@@ -891,9 +891,9 @@ public class PlayerData : Singleton<PlayerData> {
 
 		public IEnumerator getShopList()
 		{
-					updateShopList(resultCode2 =>
+					updateShopList(result =>
 					{
-							if (resultCode2 == RESULT_CODE.SUCCESS)
+							if (result == RESULT_CODE.SUCCESS)
 							{
 							}
 					});
@@ -938,7 +938,7 @@ public class PlayerData : Singleton<PlayerData> {
 
 		public void registerBatch(notify callback)
 		{
-				DataContainer.callback callback2 = (dataStatus, dict) =>
+				DataContainer.callback onBadgeList = (dataStatus, dict) =>
 				{
 						// Any data handed back is checked even if the load did not succeed, so a
 						// failed refresh can still use the previous badge list.
@@ -1015,7 +1015,7 @@ public class PlayerData : Singleton<PlayerData> {
 								}
 						}
 				};
-				badgeList.getData(callback2);
+				badgeList.getData(onBadgeList);
 		}
 
 		private IEnumerator downloadBatchAlertImg(notify callback, string url, int version)

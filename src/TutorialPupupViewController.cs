@@ -123,11 +123,11 @@ public class TutorialPupupViewController : MonoBehaviour {
 		if(isTouch){
 			// While isTouch is true, index is at least 1, because nextPage only sets it when index
 			// is not 0.
-			Animator animimule = pageList.GetChild(index-1).GetComponent<Animator>();
+			Animator prevPageAnim = pageList.GetChild(index-1).GetComponent<Animator>();
 
 			// Page switch waits for the previous page's animation to pass one full loop
 			// (normalizedTime above 1).
-			if(animimule.GetCurrentAnimatorStateInfo(0).normalizedTime > 1f ){
+			if(prevPageAnim.GetCurrentAnimatorStateInfo(0).normalizedTime > 1f ){
 				for(int i=0;i<max;i++){
 					bool onOff = (pageList.GetChild(i) == pageList.GetChild(index) );
 					pageList.GetChild(i).gameObject.SetActive(onOff);
@@ -184,8 +184,8 @@ public class TutorialPupupViewController : MonoBehaviour {
 		int ct = index+1;
 		GoogleAnalyticsV3.getInstance().LogScreen("/tuto/T"+ct);	
 		if(index != 0){
-			Animator animimule = pageList.GetChild(index-1).GetComponent<Animator>();
-			animimule.SetBool("touch",true);
+			Animator prevPageAnim = pageList.GetChild(index-1).GetComponent<Animator>();
+			prevPageAnim.SetBool("touch",true);
 			isTouch = true;
 		}else{
 			pageList.GetChild(index).gameObject.SetActive(true);
