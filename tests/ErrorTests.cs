@@ -9,7 +9,7 @@ using UnityEngine;
 using Vuforia;
 using Xunit;
 
-/// <summary>Jobs 19 server errors and 20 new app version.</summary>
+/// <summary>Server errors and new app version.</summary>
 public class ErrorTests : AppTest
 {
 	static void Redirect(string url)

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 15 badge list, 16 collection, 18 shop list.</summary>
+/// <summary>Badge list, collection, shop list.</summary>
 public class ListTests : AppTest
 {
 	public static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(StubServer).Assembly.Location), "data");

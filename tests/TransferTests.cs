@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 17 data transfer and 21 push id.</summary>
+/// <summary>Data transfer and push id.</summary>
 public class TransferTests : AppTest
 {
 	const string T = V + "DataTransView/";
