@@ -59,9 +59,9 @@ public class ScreenCamera : Singleton<ScreenCamera>
 		ori = orientation;
 
         string  externStrageDirectoryPath = null;
-        using (AndroidJavaClass activityClass = new AndroidJavaClass("android.os.Environment"))
+        using (AndroidJavaClass environmentClass = new AndroidJavaClass("android.os.Environment"))
         {
-			using (AndroidJavaObject externStrageDirectory = activityClass.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory")) {
+			using (AndroidJavaObject externStrageDirectory = environmentClass.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory")) {
 				
 				externStrageDirectoryPath = externStrageDirectory.Call<string> ("getPath");
 
@@ -149,10 +149,10 @@ public class ScreenCamera : Singleton<ScreenCamera>
         string externStrageDirectoryPath = "/storage/emulated/0";
 
         Debug.Log("directory check before");
-        using (AndroidJavaClass activityClass = new AndroidJavaClass("android.os.Environment"))
+        using (AndroidJavaClass environmentClass = new AndroidJavaClass("android.os.Environment"))
         {
 
-            using (AndroidJavaObject externStrageDirectory = activityClass.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+            using (AndroidJavaObject externStrageDirectory = environmentClass.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
             {
 
                 externStrageDirectoryPath = externStrageDirectory.Call<string>("getPath");
