@@ -511,9 +511,7 @@ public class PlayerData : Singleton<PlayerData> {
 		}
 		
 		public string getAppVersion(){
-			string ver = GetVersionName_();
-
-			return ver;
+			return GetVersionName_();
 		}
 	
 		public string GetVersionName_() {
