@@ -20,6 +20,7 @@ public abstract class AppTest
 	static readonly Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
 	protected static readonly StubServer Server = StartServer();
 
+	// Without beforefieldinit the server starts when a test class is first used, before any test sets its own redirect.
 	static AppTest() { }
 
 	static StubServer StartServer()
